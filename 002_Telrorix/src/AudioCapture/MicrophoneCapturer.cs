@@ -1,0 +1,114 @@
+using System;
+using System.Threading;
+using ESBasic;
+using Telrorix.MCapture;
+using XUrNTFe0SasqXK0xl9r;
+using qk8pkiMEq1xxeanNnkG;
+
+namespace AudioCapture
+{
+	internal class MicrophoneCapturer : IMicrophoneCapturer, IAudioCapturer, ICapturer, IDisposable
+	{
+		public event CbGeneric<byte[]> AudioCaptured;
+
+		public event CbGeneric<Exception> CaptureError;
+
+		private object waveIn;
+
+		private int sessionId;
+
+		private object syncLock;
+
+		private bool isCapturing;
+
+		private int sampleRate;
+
+		private int channelCount;
+
+		public bool IsCapturing => isCapturing;
+
+		public int SampleRate => sampleRate;
+
+		public int ChannelCount => channelCount;
+
+		public MicrophoneCapturer(int sampleRate, int channelCount, bool option)
+		{
+			this.sampleRate = sampleRate;
+			this.channelCount = channelCount;
+			this.syncLock = new object();
+		}
+
+		public void Start()
+		{
+			if (isCapturing)
+			{
+				// A capture in progress gets a 500 ms grace period to stop before the start
+				// request is dropped.
+				Thread.Sleep(500);
+			}
+			if (isCapturing)
+			{
+				return;
+			}
+			lock (syncLock)
+			{
+				// Rechecked under the lock so two concurrent Start calls create only one recorder.
+				if (isCapturing)
+				{
+					return;
+				}
+				// Incremented on every successful start.
+				++sessionId;
+				if (waveIn == null)
+				{
+					// Recording is always 16-bit samples at the configured rate and channel count;
+					// the recorder is created once and reused across Start/Stop.
+					waveIn = new JL5zU7XFYupgUtghvO9(sampleRate, 16, channelCount);
+					((JL5zU7XFYupgUtghvO9)waveIn).yUE6QwIsmr += OnAudioCaptured;
+					((JL5zU7XFYupgUtghvO9)waveIn).HmM6uyJoVR += OnCaptureError;
+				}
+				isCapturing = true;
+				((JL5zU7XFYupgUtghvO9)waveIn).Start();
+			}
+		}
+
+		private void OnAudioCaptured(object sender, qk8pkiMEq1xxeanNnkG.ExceptionEventArgs args)
+		{
+			// Copying the delegate first avoids a race with a handler unsubscribing between the
+			// check and the call.
+			CbGeneric<byte[]> handler = this.AudioCaptured;
+			if (handler != null)
+			{
+				handler(args.KPeqfqwZEE);
+			}
+		}
+
+		private void OnCaptureError(object sender, XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs args)
+		{
+			CbGeneric<Exception> handler = this.CaptureError;
+			if (handler != null)
+			{
+				handler(args.KPeqfqwZEE);
+			}
+		}
+
+		public void Stop()
+		{
+			// The check and flag change are not locked, so Stop can run concurrently with Start.
+			if (isCapturing)
+			{
+				isCapturing = false;
+				((JL5zU7XFYupgUtghvO9)waveIn).Stop();
+			}
+		}
+
+		public void Dispose()
+		{
+			if (waveIn != null)
+			{
+				((JL5zU7XFYupgUtghvO9)waveIn).Dispose();
+				waveIn = null;
+			}
+		}
+	}
+}

@@ -1,0 +1,376 @@
+using System;
+using System.Windows.Forms;
+using System.Media;
+using System.Runtime.InteropServices;
+using MidiInterop;
+using MidiNative;
+using MidiEvents;
+using MidiResult = M8Kw0cZ6iffJnRySnX.MidiResult;
+using MidiOutCaps = I6q7sF4s6exKWIvJEbp.MidiOutCaps;
+using MidiDeviceInfo = rwapBUMBwjrHgX9gUq.MidiDeviceInfo;
+
+namespace MidiDevices
+{
+    #region small class
+
+    /// <summary>
+    /// Wraps one MIDI input device by its zero-based number and raises DataReceived or
+    /// ErrorReceived for input reported by winmm.
+    /// </summary>
+    internal class MidiDevice : IDisposable
+    {
+        private IntPtr handle;
+        /// <summary>
+        /// A delegate handed to midiInOpen must stay reachable until the device is closed.
+        /// Otherwise the garbage collector can reclaim it while winmm still calls into it.
+        /// </summary>
+        private object callback;
+        private bool disposed;
+        public event EventHandler<MidiEventArgs> DataReceived;
+        public event EventHandler<MidiEventArgs> ErrorReceived;
+        public MidiDevice(int deviceNumber)
+        {
+        }
+
+        public void Open()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
+
+        public void Start()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+
+        public void Reset()
+        {
+        }
+
+        /// <summary>
+        /// Matches the MidiInProc signature that winmm calls. It can run on a system thread, so
+        /// handlers raised from here must not assume the UI thread.
+        /// </summary>
+        private void MidiInputCallback(IntPtr midiHandle, MidiNativeMethods.MidiCallbackMessage message, IntPtr instance, IntPtr param1, IntPtr param2)
+        {
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        /// <summary>
+        /// Valid device numbers run from 0 to count minus one. A result of 0 means no input devices
+        /// are installed.
+        /// </summary>
+        internal static int DeviceCount()
+        {
+            return MidiNativeMethods.MidiInGetNumDevs();
+        }
+
+        /// <summary>
+        /// Reads capabilities by device number without opening the device. The size argument lets
+        /// winmm know which structure layout the caller expects. The returned MidiResult is not
+        /// examined, so a failed call leaves caps at its default values.
+        /// </summary>
+        internal static DeviceCapabilities CreateDeviceCaps(int deviceNumber)
+        {
+            DeviceCapabilities caps;
+            // The device number goes in as a pointer-sized value because the native parameter is a
+            // UINT_PTR identifier, not a handle.
+            MidiNativeMethods.MidiInGetDevCaps(MidiDevice.GetHandle(deviceNumber), out caps, Marshal.SizeOf(typeof(DeviceCapabilities)));
+            return caps;
+        }
+
+        /// <summary>
+        /// Widens a device number to pointer size for winmm parameters typed UINT_PTR. Example: 2
+        /// becomes an IntPtr holding 2.
+        /// </summary>
+        internal static IntPtr GetHandle(int value)
+        {
+            return new IntPtr(value);
+        }
+
+        internal static void CheckResult(MidiResult result, object state)
+        {
+        }
+
+        internal static void Dispatch(object state)
+        {
+        }
+
+        internal static void SetState(object state, bool flag)
+        {
+        }
+
+        internal static void Release(object state)
+        {
+        }
+
+        internal static int GetId(object state)
+        {
+            int count = MidiNativeMethods.MidiInGetNumDevs();
+            return count;
+        }
+
+        internal static void SetEnabled(bool flag, object state)
+        {
+        }
+
+        internal static void Unregister(object state)
+        {
+            MidiNativeMethods.MidiOutClose(MidiDevice.GetHandle(0));
+        }
+    }
+    #endregion
+}
+
+namespace MidiNative
+{
+    /// <summary>
+    /// Field order and sizes must match the native MIDIINCAPS layout exactly, because winmm writes
+    /// into it by position. CharSet.Auto must agree with the DllImport's CharSet so the string
+    /// width and total size match.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+    internal struct DeviceCapabilities
+    {
+        private ushort manufacturerId;
+        private ushort productId;
+        private uint driverVersion;
+
+        /// <summary>
+        /// The native name field holds 32 characters including the terminator. Longer product names
+        /// arrive truncated.
+        /// </summary>
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        private string productName;
+
+        /// <summary>
+        /// Bit flags of optional features the driver supports.
+        /// </summary>
+        private int support;
+        public MidiDeviceInfo GetDeviceInfo()
+        {
+            return (MidiDeviceInfo)this.manufacturerId;
+        }
+
+        public int GetFlags()
+        {
+            return this.support;
+        }
+
+        public string GetProductName()
+        {
+            return this.productName;
+        }
+    }
+}
+
+namespace MidiInterop
+{
+    internal partial class MidiNativeMethods
+    {
+        /// <summary>
+        /// Mirrors the native MIDIHDR. A header must be prepared before it is added or sent and
+        /// unprepared before its memory is released. While winmm owns it, neither the header nor
+        /// the Data buffer may move or be freed.
+        /// </summary>
+        internal struct MidiBufferHeader
+        {
+            public IntPtr Data;
+            public int BufferLength;
+            public int BytesRecorded;
+            public IntPtr User;
+            public int Flags;
+            public IntPtr Next;
+            public IntPtr Context;
+            public int OffsetBytes;
+
+            /// <summary>
+            /// The native structure reserves eight pointer-sized slots. SizeConst keeps the
+            /// marshalled size equal to the native size on both 32 and 64 bit.
+            /// </summary>
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8)]
+            public IntPtr[] Reserved;
+        }
+
+        /// <summary>
+        /// Mirrors one event of the native stream buffer format: delta time, stream id, event code,
+        /// then parameters.
+        /// </summary>
+        internal struct MidiEventData
+        {
+            public int DeltaTime;
+            public int StreamId;
+            public int EventCode;
+
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
+            public int Parameters;
+        }
+
+        /// <summary>
+        /// Position query passed to midiStreamPosition; Type selects the unit in which Position is
+        /// returned.
+        /// </summary>
+        internal struct MidiStreamPositionData
+        {
+            public int Type;
+            public int Position;
+        }
+
+        internal struct MidiTimeValue
+        {
+            public int Ticks;
+            public int Value;
+        }
+
+        [DllImport("winmm.dll", EntryPoint = "midiConnect")]
+        internal static extern MidiResult MidiConnect(IntPtr source, IntPtr target, IntPtr reserved);
+
+        [DllImport("winmm.dll", EntryPoint = "midiDisconnect")]
+        internal static extern MidiResult MidiDisconnect(IntPtr source, IntPtr target, IntPtr reserved);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInAddBuffer")]
+        internal static extern MidiResult MidiInAddBuffer(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInClose")]
+        internal static extern MidiResult MidiInClose(IntPtr handle);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInGetDevCaps", CharSet = CharSet.Auto)]
+        internal static extern MidiResult MidiInGetDevCaps(IntPtr deviceId, out DeviceCapabilities caps, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInGetErrorText")]
+        internal static extern MidiResult MidiInGetErrorText(int error, string text, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInGetID")]
+        internal static extern MidiResult MidiInGetId(IntPtr handle, out int deviceId);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInGetNumDevs")]
+        internal static extern int MidiInGetNumDevs();
+
+        [DllImport("winmm.dll", EntryPoint = "midiInMessage")]
+        internal static extern MidiResult MidiInMessage(IntPtr handle, int message, IntPtr param1, IntPtr param2);
+
+        /// <summary>
+        /// Overload for a function callback. The delegate passed here must be kept alive for the
+        /// whole time the device is open.
+        /// </summary>
+        [DllImport("winmm.dll", EntryPoint = "midiInOpen")]
+        internal static extern MidiResult MidiInOpen(out IntPtr handle, IntPtr deviceId, MidiNativeMethods.MidiInProc callback, IntPtr instance, int flags);
+
+        /// <summary>
+        /// Overload for a raw callback value, such as a window handle, or IntPtr.Zero when no
+        /// callback is wanted. The flags argument must state which kind of callback is passed.
+        /// </summary>
+        [DllImport("winmm.dll", EntryPoint = "midiInOpen")]
+        internal static extern MidiResult MidiInOpen(out IntPtr handle, IntPtr deviceId, IntPtr callback, IntPtr instance, int flags);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInPrepareHeader")]
+        internal static extern MidiResult MidiInPrepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        /// <summary>
+        /// Reset stops input and returns every pending buffer to the application marked done. This
+        /// must happen before those headers are unprepared and before the device is closed.
+        /// </summary>
+        [DllImport("winmm.dll", EntryPoint = "midiInReset")]
+        internal static extern MidiResult MidiInReset(IntPtr handle);
+
+        /// <summary>
+        /// Input and callbacks begin only after Start. Opening the device alone delivers no data.
+        /// </summary>
+        [DllImport("winmm.dll", EntryPoint = "midiInStart")]
+        internal static extern MidiResult MidiInStart(IntPtr handle);
+
+        /// <summary>
+        /// Stop halts input, but added buffers stay queued with the device. Only Reset returns
+        /// them.
+        /// </summary>
+        [DllImport("winmm.dll", EntryPoint = "midiInStop")]
+        internal static extern MidiResult MidiInStop(IntPtr handle);
+
+        [DllImport("winmm.dll", EntryPoint = "midiInUnprepareHeader")]
+        internal static extern MidiResult MidiInUnprepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutCacheDrumPatches")]
+        internal static extern MidiResult MidiOutCacheDrumPatches(IntPtr handle, int patch, IntPtr keys, int flags);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutCachePatches")]
+        internal static extern MidiResult MidiOutCachePatches(IntPtr handle, int bank, IntPtr patches, int flags);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutClose")]
+        internal static extern MidiResult MidiOutClose(IntPtr handle);
+
+        /// <summary>
+        /// Uses MidiOutCaps rather than DeviceCapabilities, because output capabilities have their
+        /// own native layout.
+        /// </summary>
+        [DllImport("winmm.dll", EntryPoint = "midiOutGetDevCaps", CharSet = CharSet.Auto)]
+        internal static extern MidiResult MidiOutGetDevCaps(IntPtr deviceId, out MidiOutCaps caps, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutGetErrorText")]
+        internal static extern MidiResult MidiOutGetErrorText(IntPtr error, string text, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutGetID")]
+        internal static extern MidiResult MidiOutGetId(IntPtr handle, out int deviceId);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutGetNumDevs")]
+        internal static extern int MidiOutGetNumDevs();
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutGetVolume")]
+        internal static extern MidiResult MidiOutGetVolume(IntPtr handle, ref int volume);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutLongMsg")]
+        internal static extern MidiResult MidiOutLongMsg(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutMessage")]
+        internal static extern MidiResult MidiOutMessage(IntPtr handle, int message, IntPtr param1, IntPtr param2);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutOpen")]
+        internal static extern MidiResult MidiOutOpen(out IntPtr handle, IntPtr deviceId, MidiNativeMethods.MidiOutProc callback, IntPtr instance, int flags);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutPrepareHeader")]
+        internal static extern MidiResult MidiOutPrepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutReset")]
+        internal static extern MidiResult MidiOutReset(IntPtr handle);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutSetVolume")]
+        internal static extern MidiResult MidiOutSetVolume(IntPtr handle, int volume);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutShortMsg")]
+        internal static extern MidiResult MidiOutShortMsg(IntPtr handle, int message);
+
+        [DllImport("winmm.dll", EntryPoint = "midiOutUnprepareHeader")]
+        internal static extern MidiResult MidiOutUnprepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamClose")]
+        internal static extern MidiResult MidiStreamClose(IntPtr handle);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamOpen")]
+        internal static extern MidiResult MidiStreamOpen(out IntPtr handle, IntPtr deviceId, int deviceCount, IntPtr callback, IntPtr instance, int flags);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamOut")]
+        internal static extern MidiResult MidiStreamOut(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamPause")]
+        internal static extern MidiResult MidiStreamPause(IntPtr handle);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamPosition")]
+        internal static extern MidiResult MidiStreamPosition(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiStreamPositionData position, int size);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamProperty")]
+        internal static extern MidiResult MidiStreamProperty(IntPtr handle, IntPtr propertyData, int property);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamRestart")]
+        internal static extern MidiResult MidiStreamRestart(IntPtr handle);
+
+        [DllImport("winmm.dll", EntryPoint = "midiStreamStop")]
+        internal static extern MidiResult MidiStreamStop(IntPtr handle);
+    }
+}
