@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using SampleStorage;
 using Telrorix.MFile;
 
@@ -15,18 +18,61 @@ namespace BinaryFrameWriting
         object output;
 
         /// <summary>
+        /// Creates the file at path; every write goes to it in order.
+        /// </summary>
+        public BinaryFrameWriter(string path)
+        {
+            output = new FileStream(path, FileMode.Create, FileAccess.Write);
+            header = new List<int>();
+            buffer = new byte[4];
+        }
+
+        /// <summary>
         /// The offset and count select the part of text to write.
         /// </summary>
         public void WriteString(string text, int offset, int count)
         {
+            WriteBytes(Encoding.ASCII.GetBytes(text.Substring(offset, count)));
         }
 
         public void WriteBytes(byte[] data)
         {
+            ((Stream)output).Write(data, 0, data.Length);
+            length += data.Length;
         }
 
+        /// <summary>
+        /// Leaves a 32-bit little-endian size open here; Finish sets it to the count of bytes
+        /// written after it, as RIFF chunk sizes are.
+        /// </summary>
+        public void WriteSizeField()
+        {
+            ((List<int>)header).Add(length);
+            WriteBytes(new byte[4]);
+        }
+
+        /// <summary>
+        /// Patches the open sizes and closes the file. Later calls do nothing.
+        /// </summary>
         public void Finish()
         {
+            Stream stream = (Stream)output;
+            if (stream == null)
+            {
+                return;
+            }
+            foreach (int position in (List<int>)header)
+            {
+                index = length - position - 4;
+                ((byte[])buffer)[0] = (byte)index;
+                ((byte[])buffer)[1] = (byte)(index >> 8);
+                ((byte[])buffer)[2] = (byte)(index >> 16);
+                ((byte[])buffer)[3] = (byte)(index >> 24);
+                stream.Position = position;
+                stream.Write((byte[])buffer, 0, 4);
+            }
+            stream.Dispose();
+            output = null;
         }
     }
 }

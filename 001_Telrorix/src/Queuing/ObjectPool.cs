@@ -23,9 +23,11 @@ namespace Queuing
         {
             add
             {
+                objectBeDiscarded += value;
             }
             remove
             {
+                objectBeDiscarded -= value;
             }
         }
 
@@ -43,12 +45,12 @@ namespace Queuing
 
         public int Count()
         {
-            return 0;
+            return count;
         }
 
         public int Capacity()
         {
-            return 0;
+            return capacity;
         }
 
         public int Version()
@@ -58,11 +60,23 @@ namespace Queuing
 
         public bool IsEmpty()
         {
-            return true;
+            return count == 0;
         }
 
+        /// <summary>
+        /// A full pool first removes its oldest item, which raises ObjectBeDiscarded.
+        /// </summary>
         public void Push(T obj)
         {
+            lock (locker)
+            {
+                if (count == capacity)
+                {
+                    Peek();
+                }
+                items[(head + count + 1 + spareCount) % items.Length] = obj;
+                count++;
+            }
         }
 
         public T Pop()
@@ -122,9 +136,36 @@ namespace Queuing
         }
         public void Clear()
         {
+            lock (locker)
+            {
+                while (count > 0)
+                {
+                    Peek();
+                }
+            }
         }
+        /// <summary>
+        /// The items stay in order; when there are more than the new capacity, the oldest are
+        /// removed.
+        /// </summary>
         public void Resize(int size)
         {
+            lock (locker)
+            {
+                while (count > size)
+                {
+                    Peek();
+                }
+                T[] resized = new T[size];
+                for (int i = 0; i < count; i++)
+                {
+                    resized[i] = items[(head + 1 + i + spareCount) % items.Length];
+                }
+                items = resized;
+                capacity = size;
+                head = -1;
+                spareCount = 0;
+            }
         }
         public override string ToString()
         {

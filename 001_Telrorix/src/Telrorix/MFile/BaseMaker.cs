@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using qunLkTsJZo5fLl6a7r;
 
 namespace Telrorix.MFile
@@ -10,6 +11,9 @@ namespace Telrorix.MFile
     public class BaseMaker : IDisposable
     {
         internal FrameSink Target;
+        internal bool autoDisposeVideoFrame = true;
+        int videoQueueSize = 100;
+        CbGeneric1<string> writeErrorOccured;
 
         /// <summary>
         /// Video frames which has been processed.
@@ -18,8 +22,7 @@ namespace Telrorix.MFile
         {
             get
             {
-                // This getter always returns 0, whatever frames have been processed.
-                return 0;
+                return Target == null ? 0 : Target.ProcessedCount;
             }
         }
 
@@ -30,8 +33,7 @@ namespace Telrorix.MFile
         {
             get
             {
-                // Always 0 here, so it cannot be used to wait for the queue to drain.
-                return 0;
+                return Target == null ? 0 : Target.PendingCount;
             }
         }
 
@@ -42,11 +44,19 @@ namespace Telrorix.MFile
         {
             get
             {
-                return 0;
+                return Target == null ? videoQueueSize : Target.QueueCapacity;
             }
-            // The setter stores nothing. VideoQueueSize still reads 0 after any assignment.
             set
             {
+                if (value <= 0)
+                {
+                    throw new ArgumentOutOfRangeException(nameof(value), "The video queue needs room for one frame at least.");
+                }
+                videoQueueSize = value;
+                if (Target != null)
+                {
+                    Target.QueueCapacity = value;
+                }
             }
         }
 
@@ -55,22 +65,105 @@ namespace Telrorix.MFile
         /// </summary>
         public event CbGeneric1<string> WriteErrorOccured
         {
-            // Handlers are not kept, so subscribers never receive a write-error message.
             add
             {
+                writeErrorOccured += value;
             }
             remove
             {
+                writeErrorOccured -= value;
             }
         }
 
+        internal void RaiseWriteError(string message)
+        {
+            writeErrorOccured?.Invoke(message);
+        }
+
+        /// <summary>
+        /// Checks the settings and normalises them where the encoder needs it (4:2:0 video takes
+        /// an even width and height), then gives them back through the ref parameters and info.
+        /// </summary>
+        internal void CreatePreInitialize(string filePath, ref int videoWidth, ref int videoHeight, ref int videoFrameRate, VideoQuality videoQuality, ref int audioSampleRate, ref int audioChannelCount, out VideoFileMakerInfo info, bool autoSyncToAudio)
+        {
+            if (string.IsNullOrEmpty(filePath))
+            {
+                throw new ArgumentException("A file path is needed.", nameof(filePath));
+            }
+            if (videoWidth < 2 || videoHeight < 2 || videoFrameRate <= 0 || audioSampleRate <= 0)
+            {
+                throw new ArgumentException("Width and height must be 2 or more, frame rate and sample rate above 0.");
+            }
+            if (audioChannelCount != 1 && audioChannelCount != 2)
+            {
+                throw new ArgumentException("Audio has 1 or 2 channels.", nameof(audioChannelCount));
+            }
+            videoWidth &= ~1;
+            videoHeight &= ~1;
+            info = new VideoFileMakerInfo
+            {
+                FilePath = filePath,
+                VideoWidth = videoWidth,
+                VideoHeight = videoHeight,
+                VideoFrameRate = videoFrameRate,
+                VideoQuality = videoQuality,
+                AudioSampleRate = audioSampleRate,
+                AudioChannelCount = audioChannelCount,
+                AutoSyncToAudio = autoSyncToAudio
+            };
+        }
+
+        /// <summary>
+        /// Opens the encoders and the file. The codecs are as FrameSink describes.
+        /// </summary>
+        internal void Initialize(VideoFileMakerInfo info, VideoCodecType videoCodec, AudioCodecType audioCodec)
+        {
+            Target = new FrameSink(info, videoCodec, audioCodec, videoQueueSize, RaiseWriteError) { AutoDispose = autoDisposeVideoFrame };
+        }
+
+        /// <summary>
+        /// A null timeStamp times the frame by the frame rate, or by the audio written so far when
+        /// the maker syncs to audio; a value is the frame's offset in the source.
+        /// </summary>
+        internal void AddVideoFrame(Bitmap frame, TimeSpan? timeStamp)
+        {
+            Target.AddVideoFrame(frame, timeStamp);
+        }
+
+        internal void AddAudioFrame(byte[] audioframe)
+        {
+            Target.AddAudioFrame(audioframe);
+        }
+
+        /// <summary>
+        /// Waits for the queued frames, writes out everything still held and finishes the file.
+        /// </summary>
+        internal void Flush()
+        {
+            Target.Close(true);
+        }
+
+        /// <summary>
+        /// True waits until the queued frames are written; false drops them. Either way the file
+        /// is finished.
+        /// </summary>
         public virtual void Close(bool waitFinished)
         {
+            Target?.Close(waitFinished);
         }
         /// <summary>
         /// Dispose does not call Close.
         /// </summary>
         public void Dispose()
+        {
+            Target?.Dispose();
+            ReleaseOutput();
+        }
+
+        /// <summary>
+        /// Releases what a derived maker opened itself, when it is disposed.
+        /// </summary>
+        internal virtual void ReleaseOutput()
         {
         }
     }

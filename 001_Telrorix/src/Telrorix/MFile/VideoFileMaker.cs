@@ -13,10 +13,20 @@ namespace Telrorix.MFile
     public class VideoFileMaker : BaseMaker
     {
         /// <summary>
-        /// This getter always returns true, and any value assigned is discarded, so callers cannot
-        /// switch automatic frame disposal off.
+        /// True (the default): the maker disposes each frame once it is encoded or dropped.
         /// </summary>
-        public bool AutoDisposeVideoFrame { get { return true; } set { } }
+        public bool AutoDisposeVideoFrame
+        {
+            get { return autoDisposeVideoFrame; }
+            set
+            {
+                autoDisposeVideoFrame = value;
+                if (Target != null)
+                {
+                    Target.AutoDispose = value;
+                }
+            }
+        }
 
         /// <summary>
         /// 初始化视频文件（MPEGCODEC + PCM)
@@ -30,9 +40,9 @@ namespace Telrorix.MFile
         /// <param name="audioChannelCount">音频通道数</param>
         public void Initialize(String filePath, int videoWidth, int videoHeight, int videoFrameRate, VideoQuality videoQuality, int audioSampleRate, int audioChannelCount)
         {
-            // This overload fixes the codec pair to MpegCodec with PCM and always turns audio sync
+            // This overload fixes the codec pair to MPEG4 with PcmWav and always turns audio sync
             // on.
-            Initialize(filePath, VideoCodecType.MpegCodec, videoWidth, videoHeight, videoFrameRate, videoQuality, AudioCodecType.PCM, audioSampleRate, audioChannelCount, true);
+            Initialize(filePath, VideoCodecType.MPEG4, videoWidth, videoHeight, videoFrameRate, videoQuality, AudioCodecType.PcmWav, audioSampleRate, audioChannelCount, true);
         }
 
         /// <summary>
@@ -46,9 +56,9 @@ namespace Telrorix.MFile
         /// <param name="audioChannelCount">音频通道数</param>
         public void Initialize(String filePath, int videoWidth, int videoHeight, int videoFrameRate, int audioSampleRate, int audioChannelCount)
         {
-            // This overload uses the same codecs as the one above, adds HighQuality, and keeps
+            // This overload uses the same codecs as the one above, adds High, and keeps
             // audio sync on.
-            Initialize(filePath, VideoCodecType.MpegCodec, videoWidth, videoHeight, videoFrameRate, VideoQuality.HighQuality, AudioCodecType.PCM, audioSampleRate : audioSampleRate, audioChannelCount:audioChannelCount, autoSyncToAudio:true);
+            Initialize(filePath, VideoCodecType.MPEG4, videoWidth, videoHeight, videoFrameRate, VideoQuality.High, AudioCodecType.PcmWav, audioSampleRate : audioSampleRate, audioChannelCount:audioChannelCount, autoSyncToAudio:true);
         }
 
         /// <summary>
@@ -66,7 +76,7 @@ namespace Telrorix.MFile
         {
             // The same as the first overload, except that the caller decides whether the picture
             // follows the audio.
-            Initialize(filePath, VideoCodecType.MpegCodec, videoWidth, videoHeight, videoFrameRate, videoQuality, AudioCodecType.PCM, audioSampleRate, audioChannelCount, autoSyncToAudio);
+            Initialize(filePath, VideoCodecType.MPEG4, videoWidth, videoHeight, videoFrameRate, videoQuality, AudioCodecType.PcmWav, audioSampleRate, audioChannelCount, autoSyncToAudio);
         }
 
          /// <summary>

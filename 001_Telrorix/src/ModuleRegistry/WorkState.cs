@@ -1,0 +1,8 @@
+namespace ModuleRegistry
+{
+    internal enum WorkState
+    {
+        Idle,
+        Working
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telrorix.MFile
+{
+    /// <summary>
+    /// One-argument callback, the type of the makers' events.
+    /// </summary>
+    public delegate void CbGeneric1<T>(T obj);
+}
