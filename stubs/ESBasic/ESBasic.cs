@@ -36,6 +36,10 @@ namespace ESBasic.ObjectManagement.Cache
 
 namespace ESBasic.Helpers
 {
+    // A using of part 002 names this namespace; none of its members is called.
+    internal static class NamespaceMarker
+    {
+    }
 }
 
 namespace ESBasic.Security

@@ -7,7 +7,7 @@ using qk8pkiMEq1xxeanNnkG;
 
 namespace AudioCapture
 {
-	internal class MicrophoneCapturer : IMicrophoneCapturer, IAudioCapturer, ICapturer, IDisposable
+	public class MicrophoneCapturer : IMicrophoneCapturer, IAudioCapturer, ICapturer, IDisposable
 	{
 		public event CbGeneric<byte[]> AudioCaptured;
 

@@ -8,7 +8,7 @@ using pvFKFE7sYVMwNkASoMm;
 
 namespace DesktopCapture
 {
-	internal class DesktopVideoCapturer : IDesktopCapturer, IVideoCapturer, ICapturer, IDisposable
+	public class DesktopVideoCapturer : IDesktopCapturer, IVideoCapturer, ICapturer, IDisposable
 	{
 		private object context;
 
@@ -113,6 +113,7 @@ namespace DesktopCapture
 				// takes effect on the next Start.
 				captureEngine = new hNPFOV7bAB5CdPX1AHu(regionCapturer, frameRate, zoomSize);
 				((hNPFOV7bAB5CdPX1AHu)captureEngine).QQT6mNgkrD += OnImageCaptured;
+				((hNPFOV7bAB5CdPX1AHu)captureEngine).CaptureFailed += ex => CaptureError?.Invoke(ex);
 				((hNPFOV7bAB5CdPX1AHu)captureEngine).Start();
 			}
 		}
@@ -155,11 +156,11 @@ namespace DesktopCapture
 
 		public void Dispose()
 		{
-			// Only the engine is disposed; the screen region capturer keeps its desktop DC.
 			if (captureEngine != null)
 			{
 				((hNPFOV7bAB5CdPX1AHu)captureEngine).Dispose();
 			}
+			((ScreenRegionCapturer)regionCapturer).Dispose();
 		}
 	}
 }

@@ -28,28 +28,39 @@ namespace MidiDevices
         private bool disposed;
         public event EventHandler<MidiEventArgs> DataReceived;
         public event EventHandler<MidiEventArgs> ErrorReceived;
+        private readonly int deviceNumber;
+        private const int CallbackFunction = 0x30000;
         public MidiDevice(int deviceNumber)
         {
+            this.deviceNumber = deviceNumber;
         }
 
         public void Open()
         {
+            MidiNativeMethods.MidiInProc proc = this.MidiInputCallback;
+            this.callback = proc;
+            MidiDevice.CheckResult(MidiNativeMethods.MidiInOpen(out this.handle, MidiDevice.GetHandle(this.deviceNumber), proc, IntPtr.Zero, CallbackFunction), "midiInOpen");
         }
 
         public void Dispose()
         {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
         }
 
         public void Start()
         {
+            MidiDevice.CheckResult(MidiNativeMethods.MidiInStart(this.handle), "midiInStart");
         }
 
         public void Stop()
         {
+            MidiDevice.CheckResult(MidiNativeMethods.MidiInStop(this.handle), "midiInStop");
         }
 
         public void Reset()
         {
+            MidiDevice.CheckResult(MidiNativeMethods.MidiInReset(this.handle), "midiInReset");
         }
 
         /// <summary>
@@ -58,10 +69,28 @@ namespace MidiDevices
         /// </summary>
         private void MidiInputCallback(IntPtr midiHandle, MidiNativeMethods.MidiCallbackMessage message, IntPtr instance, IntPtr param1, IntPtr param2)
         {
+            // param1 is the packed message, param2 the milliseconds since midiInStart.
+            EventHandler<MidiEventArgs> handler = message == MidiNativeMethods.MidiCallbackMessage.Data ? this.DataReceived
+                : message == MidiNativeMethods.MidiCallbackMessage.Error ? this.ErrorReceived : null;
+            if (handler != null)
+            {
+                handler(this, new MidiEventArgs(this.deviceNumber, param1.ToInt32(), param2.ToInt32()));
+            }
         }
 
         protected virtual void Dispose(bool disposing)
         {
+            if (this.disposed)
+            {
+                return;
+            }
+            if (this.handle != IntPtr.Zero)
+            {
+                MidiNativeMethods.MidiInClose(this.handle);
+                this.handle = IntPtr.Zero;
+            }
+            this.callback = null;
+            this.disposed = true;
         }
 
         /// <summary>
@@ -96,8 +125,15 @@ namespace MidiDevices
             return new IntPtr(value);
         }
 
+        /// <summary>
+        /// A result other than NoError throws, naming the call given as state.
+        /// </summary>
         internal static void CheckResult(MidiResult result, object state)
         {
+            if (result != MidiResult.NoError)
+            {
+                throw new NAudio.MmException((NAudio.MmResult)result, (string)state);
+            }
         }
 
         internal static void Dispatch(object state)

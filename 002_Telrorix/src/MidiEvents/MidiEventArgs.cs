@@ -46,12 +46,12 @@ namespace MidiEvents
 			this.timestamp = value;
 		}
 
-		public MidiEventArgs(int id, int data)
+		public MidiEventArgs(int id, int data, int timestamp)
 		{
 			this.SetDeviceId(id);
 			// The raw packed int from the callback is converted to MidiMessageData here.
 			this.SetMessage((MidiMessageData)data);
-			this.SetTimestamp(id);
+			this.SetTimestamp(timestamp);
 		}
 
 		private int deviceId;

@@ -24,7 +24,13 @@ namespace App.MediaEncoding
         {
             IMFSinkWriter iMFSinkWriter;
             MediaFoundationInterop.MFCreateSinkWriterFromURL(FileName, null, null, out iMFSinkWriter);
-            this.PerformEncode(iMFSinkWriter, 0, cbToProvideSamples);
+            // The stream takes the output type, its input is the provider's PCM, and writing must
+            // begin before the first sample.
+            int streamIndex;
+            iMFSinkWriter.AddStream(((MediaTypeInfo)this.outputMediaType).MediaFoundationObject, out streamIndex);
+            iMFSinkWriter.SetInputMediaType(streamIndex, MediaFoundationApi.CreateMediaTypeFromWaveFormat(cbToProvideSamples.WaveFormat), null);
+            iMFSinkWriter.BeginWriting();
+            this.PerformEncode(iMFSinkWriter, streamIndex, cbToProvideSamples);
         }
 
         private void PerformEncode(IMFSinkWriter writer, int streamIndex, AudioFormat sampleProvider)

@@ -72,10 +72,20 @@ namespace Capture.Callbacks
 
         public void Start()
         {
+            lock (this)
+            {
+                // Without a media type from a graph, a sample is one frame of 24-bit RGB.
+                this.sampleSize = this.frameSize.Width * this.frameSize.Height * (this.bitCount == 0 ? 24 : this.bitCount) / 8;
+                this.isCapturing = true;
+            }
         }
 
         public void Stop()
         {
+            lock (this)
+            {
+                this.isCapturing = false;
+            }
         }
 
         public void Release()
@@ -103,6 +113,17 @@ namespace Capture.Callbacks
 
         private void ReleaseResources()
         {
+            this.Stop();
+            this.frameCache = new CircleCache<byte[]>(this.maxQueuedFramesCount);
+            foreach (object comObject in new[] { this.mediaControl, this.grabberFilter, this.sourceFilter, this.graphBuilder })
+            {
+                if (comObject != null && Marshal.IsComObject(comObject))
+                {
+                    Marshal.ReleaseComObject(comObject);
+                }
+            }
+            this.mediaControl = this.grabberFilter = this.sourceFilter = this.graphBuilder = null;
+            this.isOpened = false;
         }        
         #endregion 
 

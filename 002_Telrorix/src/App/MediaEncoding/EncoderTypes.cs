@@ -1,0 +1,40 @@
+using NAudio.MediaFoundation;
+using NAudio.Wave;
+
+namespace n3qj9HMsMN8efB0ETwk
+{
+    /// <summary>
+    /// The output media type of SinkWriterEncoder: NAudio's Media Foundation media type.
+    /// </summary>
+    internal class MediaTypeInfo : MediaType
+    {
+        public MediaTypeInfo(IMFMediaType mediaType) : base(mediaType)
+        {
+        }
+    }
+}
+
+namespace XO6xq4oW3ky4Tu9rq8J
+{
+    /// <summary>
+    /// The sample source of SinkWriterEncoder: reads a wave provider a second at a time.
+    /// </summary>
+    internal class AudioFormat
+    {
+        private readonly IWaveProvider source;
+
+        public AudioFormat(IWaveProvider source)
+        {
+            this.source = source;
+        }
+
+        public WaveFormat WaveFormat => source.WaveFormat;
+
+        public int BufferSize => source.WaveFormat.AverageBytesPerSecond;
+
+        public int Read(byte[] buffer, int count)
+        {
+            return source.Read(buffer, 0, count);
+        }
+    }
+}

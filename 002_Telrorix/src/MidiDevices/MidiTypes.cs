@@ -1,0 +1,108 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace M8Kw0cZ6iffJnRySnX
+{
+    /// <summary>
+    /// The multimedia result code (MMRESULT) of the winmm MIDI calls.
+    /// </summary>
+    internal enum MidiResult
+    {
+        NoError = 0,
+        UnspecifiedError = 1,
+        BadDeviceId = 2,
+        NotEnabled = 3,
+        AlreadyAllocated = 4,
+        InvalidHandle = 5,
+        NoDriver = 6,
+        MemoryAllocationError = 7,
+        NotSupported = 8,
+        InvalidParameter = 11
+    }
+}
+
+namespace I6q7sF4s6exKWIvJEbp
+{
+    /// <summary>
+    /// MIDIOUTCAPS, the capabilities of a MIDI output device.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+    internal struct MidiOutCaps
+    {
+        public ushort ManufacturerId;
+        public ushort ProductId;
+        public uint DriverVersion;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string ProductName;
+        public ushort Technology;
+        public ushort Voices;
+        public ushort Notes;
+        public ushort ChannelMask;
+        public uint Support;
+    }
+}
+
+namespace rwapBUMBwjrHgX9gUq
+{
+    /// <summary>
+    /// The manufacturer id of a MIDI device's capabilities.
+    /// </summary>
+    internal enum MidiDeviceInfo : ushort
+    {
+        Microsoft = 1
+    }
+}
+
+namespace Gyigqa4qT3Tmmwlr0gv
+{
+    /// <summary>
+    /// A MIDI short message, packed as winmm gives it: status in the low byte, then two data bytes.
+    /// </summary>
+    internal struct MidiMessageData
+    {
+        public readonly int RawData;
+
+        private MidiMessageData(int rawData)
+        {
+            RawData = rawData;
+        }
+
+        public byte Status => (byte)RawData;
+
+        public byte Data1 => (byte)(RawData >> 8);
+
+        public byte Data2 => (byte)(RawData >> 16);
+
+        public static explicit operator MidiMessageData(int rawData)
+        {
+            return new MidiMessageData(rawData);
+        }
+    }
+}
+
+namespace MidiInterop
+{
+    internal partial class MidiNativeMethods
+    {
+        /// <summary>
+        /// The MIM_* and MOM_* messages of the MIDI callbacks.
+        /// </summary>
+        internal enum MidiCallbackMessage
+        {
+            InputOpen = 0x3C1,
+            InputClose = 0x3C2,
+            Data = 0x3C3,
+            LongData = 0x3C4,
+            Error = 0x3C5,
+            LongError = 0x3C6,
+            MoreData = 0x3CC,
+            OutputOpen = 0x3C7,
+            OutputClose = 0x3C8,
+            OutputDone = 0x3C9
+        }
+
+        internal delegate void MidiInProc(IntPtr midiIn, MidiCallbackMessage message, IntPtr instance, IntPtr param1, IntPtr param2);
+
+        internal delegate void MidiOutProc(IntPtr midiOut, MidiCallbackMessage message, IntPtr instance, IntPtr param1, IntPtr param2);
+    }
+}
