@@ -50,6 +50,14 @@ namespace BlobCodec
             SetLength(stringBuilder, GetLength(stringBuilder) - 1);
             return stringBuilder.ToString();
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public ByteBlob(BinaryReader br, int length)
+        {
+            this.data = br.ReadBytes(length);
+        }
+
 
         public override void Serialize(ref long e, BinaryWriter o)
         {

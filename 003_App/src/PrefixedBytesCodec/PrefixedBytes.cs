@@ -8,7 +8,7 @@ namespace PrefixedBytesCodec
     /// Payload read up to and written with a closing byte of 247; the marker is not kept in the
     /// content.
     /// </summary>
-    internal class PrefixedBytes : Serialization.Records.FieldRecord
+    internal class PrefixedBytes : KtDTElxijqdro3uqiP7.FieldRecord
     {
         static PrefixedBytes()
         {

@@ -1,6 +1,6 @@
 namespace RecordArchive
 {
-    internal class JournalWriter : ArchiveWriterBase
+    internal partial class JournalWriter : ArchiveWriterBase
     {
         internal static void AddEntry(object table, object entry)
         {

@@ -80,6 +80,18 @@ namespace RecordCodec
                 fifth
             });
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public FiveByteRecord(BinaryReader br, int length)
+        {
+            this.first = br.ReadByte();
+            this.second = br.ReadByte();
+            this.third = br.ReadByte();
+            this.fourth = br.ReadByte();
+            this.fifth = br.ReadByte();
+        }
+
 
         public override void Serialize(ref long e, BinaryWriter o)
         {

@@ -3,7 +3,7 @@ using Archive;
 
 namespace Resolution
 {
-  internal class TargetResolver : ContentSource
+  internal partial class TargetResolver : ContentSource
   {
     private object target;
 

@@ -214,7 +214,7 @@ namespace SceneArchive
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ReadText(object entry)
         {
-            return ((ResourceEntry)entry).Name();
+            return ((ResourceEntry)entry).Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

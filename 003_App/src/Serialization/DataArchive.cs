@@ -91,18 +91,18 @@ namespace Serialization
             // Each record is 13 four-byte values plus 64 name bytes, 116 bytes in all; skipped
             // values must still be read to keep the offset.
             reader.ReadInt32();
-            report.VZLoVW6L1n(reader.ReadInt32());
+            report.Index = reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt32();
             reader.ReadInt32();
-            report.buRGYwbcO4(reader.ReadSingle());
-            report.GaZGvg9AH8(reader.ReadInt32());
-            report.c5Uon4fZAB(reader.ReadInt32());
-            report.LXOGxF57iP(reader.ReadInt32());
-            report.hRVGsCQ0Vn(reader.ReadInt32());
+            report.Percent = reader.ReadSingle();
+            report.Passed = reader.ReadInt32();
+            report.Total = reader.ReadInt32();
+            report.Failed = reader.ReadInt32();
+            report.Skipped = reader.ReadInt32();
 
             // The name is a fixed 32-char UTF-16 field (64 bytes), cut at the first NUL. ReadChars
             // returns fewer chars at end of stream, so the loop bounds on array.Length.
@@ -112,7 +112,7 @@ namespace Serialization
             {
                 i++;
             }
-            report.Yr6oBp3Uyw(new string(array, 0, i));
+            report.Name = new string(array, 0, i);
             return report;
         }
 

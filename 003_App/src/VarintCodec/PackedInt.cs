@@ -7,7 +7,7 @@ namespace VarintCodec
     /// Holds a value written as two 7-bit bytes, low seven bits first; the printed offset form
     /// subtracts 8192, so 8192 reads as zero.
     /// </summary>
-    internal class PackedInt : Serialization.Records.FieldRecord
+    internal class PackedInt : KtDTElxijqdro3uqiP7.FieldRecord
     {
         private int currentValue;
 

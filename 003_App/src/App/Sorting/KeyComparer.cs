@@ -14,8 +14,8 @@ namespace App.Sorting {
             // BinaryElement gets long.MinValue and sorts first. Non-binary records keep the shared
             // key, so they fall between.
             if (leftKey == rightKey) {
-                var left = e as Serialization.Elements.BinaryElement;
-                var right = o as Serialization.Elements.BinaryElement;
+                var left = e as global::Serialization.Elements.BinaryElement;
+                var right = o as global::Serialization.Elements.BinaryElement;
                 // Two BinaryElements of the same group end with equal values and compare as 0.
                 if (left != null)
                     leftKey = GetTokenKind(left) == TrailingKind ? long.MaxValue : long.MinValue;
@@ -48,7 +48,7 @@ namespace App.Sorting {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Bjvis6x8KMTaqsYYP7G.ElementKind GetTokenKind(object e) {
-            return ((Serialization.Elements.BinaryElement)e).Kind();
+            return ((global::Serialization.Elements.BinaryElement)e).Kind;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

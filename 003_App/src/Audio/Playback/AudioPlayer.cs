@@ -46,7 +46,7 @@ namespace Audio.Playback
             // Hz, 16-bit stereo gives 441 * 2 * 2 = 1764 bytes, and 22050 Hz gives 220 samples.
             this.frameSize = samplesPerSec / 100 * bitsPerSample / 8 * channels;
             this.frameBuffer = new byte[this.frameSize];
-            this.player = new RbHJMdMgfgohW01kFPT.Mt7Xx7M3spAESrEM7pi();
+            this.player = new RbHJMdMgfgohW01kFPT.Mt7Xx7M3spAESrEM7pi { DeviceNumber = devNumber };
             this.player.Vprtwmyisla(this.queue);
             this.player.Play();
         }

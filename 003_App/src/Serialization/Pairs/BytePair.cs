@@ -37,6 +37,15 @@ namespace Serialization.Pairs
                 (int)this.second
             );
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public BytePair(BinaryReader br, int length)
+        {
+            this.first = br.ReadByte();
+            this.second = br.ReadByte();
+        }
+
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override void Serialize(

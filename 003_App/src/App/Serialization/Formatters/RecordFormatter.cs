@@ -31,7 +31,7 @@ namespace App.Serialization.Formatters
 			o.Version = ReadUIntValue(e);
 			o.Checksum = ReadUIntValue(e);
 			o.Timestamp = ReadUIntValue(e);
-			o.Size = ReadUIntValue(e);
+			o.dataLength = ReadUIntValue(e);
 			o.Kind = ReadByteValue(e);
 			o.Level = ReadSByteValue(e);
 			o.Code = ReadUShortValue(e);

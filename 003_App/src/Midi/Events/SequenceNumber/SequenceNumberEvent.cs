@@ -20,6 +20,14 @@ namespace Midi.Events.SequenceNumber {
         public override string ToString() {
             return string.Format((string)CryptoHelper.DecryptString(994), base.ToString(), this.sequenceNumber);
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public SequenceNumberEvent(BinaryReader br, int length)
+        {
+            this.sequenceNumber = (ushort)(br.ReadByte() << 8 | br.ReadByte());
+        }
+
         
         /// <summary>
         /// Writes the message to the binary file.

@@ -36,6 +36,14 @@ namespace Midi.Events.Tempo {
             // Truncates toward zero, so 120.0 BPM gives 500000 and 0.0 BPM overflows the cast.
             this.microsecondsPerBeat = (int)(60000000.0 / value);
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public TempoEvent(BinaryReader br, int length)
+        {
+            this.microsecondsPerBeat = br.ReadByte() << 16 | br.ReadByte() << 8 | br.ReadByte();
+        }
+
         
         /// <summary>
         /// Writes the message to the binary file.

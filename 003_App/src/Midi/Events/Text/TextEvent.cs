@@ -36,6 +36,14 @@ namespace Midi.Events.Text {
         public override string ToString() {
             return string.Format((string)CryptoHelper.DecryptString(994), base.ToString(), this.text);
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public TextEvent(BinaryReader br, int length)
+        {
+            this.text = ((System.Text.Encoding)Encodings.Encodings.V8QcQZAwLv).GetString(br.ReadBytes(length));
+        }
+
         
         /// <summary>
         /// Writes the message to the binary file.

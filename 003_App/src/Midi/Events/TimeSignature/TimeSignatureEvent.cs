@@ -77,6 +77,17 @@ namespace Midi.Events.TimeSignature {
                         this.clocksPerClick,
                         this.thirtySecondsPerQuarter});
         }
+        /// <summary>
+        /// Reads the body that Serialize writes; length is the body's size.
+        /// </summary>
+        public TimeSignatureEvent(BinaryReader br, int length)
+        {
+            this.numerator = br.ReadByte();
+            this.denominatorPower = br.ReadByte();
+            this.clocksPerClick = br.ReadByte();
+            this.thirtySecondsPerQuarter = br.ReadByte();
+        }
+
         
         /// <summary>
         /// Writes the message to the binary file.

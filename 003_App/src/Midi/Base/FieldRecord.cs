@@ -1,0 +1,123 @@
+using System.IO;
+
+namespace KtDTElxijqdro3uqiP7
+{
+    /// <summary>
+    /// The base of the MIDI events: absolute time, channel and command code, the variable-length
+    /// quantities of the format, and the export of delta time and status byte.
+    /// </summary>
+    internal class FieldRecord
+    {
+        internal long AbsoluteTime;
+        internal int Channel = 1;
+        internal byte CommandCode = 0xFF;
+
+        /// <summary>Reads a variable-length quantity: 7 bits a byte, high bit set on all but the last.</summary>
+        internal static int ReadLength(BinaryReader reader)
+        {
+            int value = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                byte b = reader.ReadByte();
+                value = (value << 7) | (b & 0x7F);
+                if ((b & 0x80) == 0)
+                {
+                    return value;
+                }
+            }
+            throw new InvalidDataException("A variable-length quantity is longer than four bytes.");
+        }
+
+        internal static void WriteLength(BinaryWriter writer, int value)
+        {
+            int groups = 1;
+            while (groups < 4 && value >> (7 * groups) != 0)
+            {
+                groups++;
+            }
+            for (int i = groups - 1; i >= 0; i--)
+            {
+                writer.Write((byte)(((value >> (7 * i)) & 0x7F) | (i > 0 ? 0x80 : 0)));
+            }
+        }
+
+        /// <summary>
+        /// Writes the time since absoluteTime and the status byte, and moves absoluteTime on to this event.
+        /// </summary>
+        public virtual void Serialize(ref long absoluteTime, BinaryWriter writer)
+        {
+            WriteLength(writer, (int)(AbsoluteTime - absoluteTime));
+            absoluteTime = AbsoluteTime;
+            writer.Write(CommandCode == 0xFF || CommandCode == 0xF0 ? CommandCode : (byte)(CommandCode | (Channel - 1)));
+        }
+
+        public virtual void WriteTo(ref long absoluteTime, BinaryWriter writer)
+        {
+            Serialize(ref absoluteTime, writer);
+        }
+
+        public virtual int ComputeSize()
+        {
+            return (int)AbsoluteTime ^ CommandCode << 8 ^ Channel << 16;
+        }
+
+        public string Header()
+        {
+            return AbsoluteTime + " " + CommandCode.ToString("X2");
+        }
+
+        /// <summary>The absolute time.</summary>
+        public long p4GRQlqD2p()
+        {
+            return AbsoluteTime;
+        }
+
+        /// <summary>The channel, 1 to 16.</summary>
+        public int vpOzDswTGh()
+        {
+            return Channel;
+        }
+    }
+}
+
+namespace Bjvis6x8KMTaqsYYP7G
+{
+    /// <summary>The kind byte of a meta event.</summary>
+    internal enum ElementKind : byte
+    {
+        TrackSequenceNumber = 0,
+        TextEvent = 1,
+        EndTrack = 47,
+        SetTempo = 81,
+        SmpteOffset = 84,
+        TimeSignature = 88,
+        KeySignature = 89,
+        SequencerSpecific = 127
+    }
+}
+
+namespace HUO8mCxN9rxKv3e58P0
+{
+    /// <summary>A MIDI controller number, 0 to 127.</summary>
+    internal enum Opcode : byte
+    {
+        BankSelect = 0,
+        Modulation = 1,
+        MainVolume = 7,
+        Pan = 10,
+        Sustain = 64
+    }
+}
+
+namespace Encodings
+{
+    /// <summary>
+    /// The text encodings: one byte a character, as MIDI texts and RIFF chunk ids are written.
+    /// </summary>
+    internal static class Encodings
+    {
+        public static readonly object V8QcQZAwLv = NAudio.Utils.ByteEncoding.Instance;
+        public static readonly object TextEncoding = NAudio.Utils.ByteEncoding.Instance;
+        public static readonly object Default = NAudio.Utils.ByteEncoding.Instance;
+    }
+}
