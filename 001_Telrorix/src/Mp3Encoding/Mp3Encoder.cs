@@ -31,7 +31,10 @@ namespace Mp3Encoding
         {
             int samples = inputBuffer.Length / (2 * channels);
             byte[] output = new byte[samples * 5 / 4 + 7200];
-            return Trim(output, LameNative.lame_encode_buffer_interleaved(flags, inputBuffer, samples, output, output.Length));
+            int length = channels == 1
+                ? LameNative.lame_encode_buffer(flags, inputBuffer, inputBuffer, samples, output, output.Length)
+                : LameNative.lame_encode_buffer_interleaved(flags, inputBuffer, samples, output, output.Length);
+            return Trim(output, length);
         }
 
         public byte[] Flush()

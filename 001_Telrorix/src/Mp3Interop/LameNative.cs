@@ -29,6 +29,12 @@ namespace Mp3Interop
     /// </summary>
     [DllImport(Library, EntryPoint = "lame_encode_buffer_interleaved", CallingConvention = CallingConvention.Cdecl)]
     internal static extern int lame_encode_buffer_interleaved(nint flags, byte[] pcm, int samplesPerChannel, byte[] output, int outputSize);
+    /// <summary>
+    /// One buffer a channel; for one channel the right buffer is not read. The interleaved call
+    /// reads two channels whatever the count, so mono goes through this one.
+    /// </summary>
+    [DllImport(Library, EntryPoint = "lame_encode_buffer", CallingConvention = CallingConvention.Cdecl)]
+    internal static extern int lame_encode_buffer(nint flags, byte[] left, byte[] right, int samplesPerChannel, byte[] output, int outputSize);
     [DllImport(Library, EntryPoint = "lame_encode_flush", CallingConvention = CallingConvention.Cdecl)]
     internal static extern int lame_encode_flush(nint flags, byte[] output, int outputSize);
     [DllImport(Library, EntryPoint = "lame_close", CallingConvention = CallingConvention.Cdecl)]
