@@ -149,14 +149,14 @@ static int enqueue(Device *d, WaveHdr *h)
     return MMSYSERR_NOERROR;
 }
 
-/* ---- wave in ---- */
-
-static void *wave_in_thread(void *arg)
+/* The device thread of wave in and wave out: the first queued buffer is taken after it would
+ * have been recorded or played in real time, filled from the microphone's file or played into the
+ * speaker's, and handed back done. A microphone whose file is used up hands back no more. */
+static void *pace_queue(Device *d, int input)
 {
-    Device *d = arg;
     pthread_mutex_lock(&d->lock);
     while (d->running) {
-        if (d->count == 0 || !d->file || feof(d->file)) {
+        if (d->count == 0 || (input && (!d->file || feof(d->file)))) {
             pthread_cond_wait(&d->changed, &d->lock);
             continue;
         }
@@ -166,17 +166,26 @@ static void *wave_in_thread(void *arg)
         pthread_mutex_lock(&d->lock);
         if (!d->running || d->count == 0 || d->queue[0] != h)
             continue;
-        h->bytesRecorded = fread(h->data, 1, h->bufferLength, d->file);
-        if (h->bytesRecorded == 0)
-            continue;
+        if (input) {
+            h->bytesRecorded = fread(h->data, 1, h->bufferLength, d->file);
+            if (h->bytesRecorded == 0)
+                continue;
+        } else if (d->file) {
+            fwrite(h->data, 1, h->bufferLength, d->file);
+            fflush(d->file);
+        }
         dequeue(d);
         pthread_mutex_unlock(&d->lock);
-        done(d, h, WIM_DATA);
+        done(d, h, input ? WIM_DATA : WOM_DONE);
         pthread_mutex_lock(&d->lock);
     }
     pthread_mutex_unlock(&d->lock);
     return NULL;
 }
+
+/* ---- wave in ---- */
+
+static void *wave_in_thread(void *arg) { return pace_queue(arg, 1); }
 
 uint32_t waveInGetNumDevs(void) { return getenv("WINMM_WAVEIN_FILE") ? 1 : 0; }
 
@@ -231,33 +240,7 @@ uint32_t waveInClose(Device *d)
 
 /* ---- wave out ---- */
 
-static void *wave_out_thread(void *arg)
-{
-    Device *d = arg;
-    pthread_mutex_lock(&d->lock);
-    while (d->running) {
-        if (d->count == 0) {
-            pthread_cond_wait(&d->changed, &d->lock);
-            continue;
-        }
-        WaveHdr *h = d->queue[0];
-        pthread_mutex_unlock(&d->lock);
-        sleep_ms(h->bufferLength * 1000.0 / d->bytesPerSec);
-        pthread_mutex_lock(&d->lock);
-        if (!d->running || d->count == 0 || d->queue[0] != h)
-            continue;
-        if (d->file) {
-            fwrite(h->data, 1, h->bufferLength, d->file);
-            fflush(d->file);
-        }
-        dequeue(d);
-        pthread_mutex_unlock(&d->lock);
-        done(d, h, WOM_DONE);
-        pthread_mutex_lock(&d->lock);
-    }
-    pthread_mutex_unlock(&d->lock);
-    return NULL;
-}
+static void *wave_out_thread(void *arg) { return pace_queue(arg, 0); }
 
 uint32_t waveOutGetNumDevs(void) { return 1; }
 
