@@ -37,6 +37,29 @@ namespace Telrorix.Tests.MCapture
         }
 
         [Fact]
+        public void StopThenStartCapturesAgain()
+        {
+            string path = TestFiles.NewPath(".pcm");
+            File.WriteAllBytes(path, TestFiles.Tone(8000, 1, 2));
+            Environment.SetEnvironmentVariable("WINMM_WAVEIN_FILE", path);
+            int received = 0;
+            using (MicrophoneCapturer capturer = new MicrophoneCapturer(8000, 1, false))
+            {
+                capturer.AudioCaptured += block => Interlocked.Add(ref received, block.Length);
+                capturer.Start();
+                Thread.Sleep(300);
+                capturer.Stop();
+                Thread.Sleep(100);
+                int afterStop = received;
+                capturer.Start();
+                Thread.Sleep(300);
+                capturer.Stop();
+                Assert.True(afterStop > 0);
+                Assert.True(received > afterStop);
+            }
+        }
+
+        [Fact]
         public void NoMicrophoneGivesAnErrorNotAHang()
         {
             Environment.SetEnvironmentVariable("WINMM_WAVEIN_FILE", null);
