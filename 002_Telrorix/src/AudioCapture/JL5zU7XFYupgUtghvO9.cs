@@ -5,8 +5,8 @@ namespace qk8pkiMEq1xxeanNnkG
 {
     /// <summary>
     /// The wave-in recorder of MicrophoneCapturer: NAudio's WaveIn with a function callback on the
-    /// default device. yUE6QwIsmr carries each recorded block, HmM6uyJoVR the stop (with its
-    /// exception, if any).
+    /// default device. yUE6QwIsmr carries each recorded block, HmM6uyJoVR a stop that an
+    /// exception caused.
     /// </summary>
     internal class JL5zU7XFYupgUtghvO9 : IDisposable
     {
@@ -25,7 +25,13 @@ namespace qk8pkiMEq1xxeanNnkG
                 Buffer.BlockCopy(e.Buffer, 0, block, 0, block.Length);
                 yUE6QwIsmr?.Invoke(this, new ExceptionEventArgs { KPeqfqwZEE = block });
             };
-            waveIn.RecordingStopped += (sender, e) => HmM6uyJoVR?.Invoke(this, new XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs { KPeqfqwZEE = e.Exception });
+            waveIn.RecordingStopped += (sender, e) =>
+            {
+                if (e.Exception != null)
+                {
+                    HmM6uyJoVR?.Invoke(this, new XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs { KPeqfqwZEE = e.Exception });
+                }
+            };
         }
 
         /// <summary>

@@ -101,6 +101,7 @@ namespace pvFKFE7sYVMwNkASoMm
 
         public void Start()
         {
+            busy = 0;
             timer = new System.Threading.Timer(Tick, null, 0, interval);
         }
 
@@ -146,12 +147,13 @@ namespace pvFKFE7sYVMwNkASoMm
             {
                 return;
             }
-            using (ManualResetEvent stopped = new ManualResetEvent(false))
-            {
-                timer.Dispose(stopped);
-                stopped.WaitOne();
-            }
+            timer.Dispose();
             timer = null;
+            // Taking the busy flag waits for a tick under way and keeps every later one out.
+            while (Interlocked.CompareExchange(ref busy, 1, 0) != 0)
+            {
+                Thread.Sleep(1);
+            }
         }
 
         public void Dispose()

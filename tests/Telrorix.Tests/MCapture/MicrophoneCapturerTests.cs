@@ -43,8 +43,10 @@ namespace Telrorix.Tests.MCapture
             File.WriteAllBytes(path, TestFiles.Tone(8000, 1, 2));
             Environment.SetEnvironmentVariable("WINMM_WAVEIN_FILE", path);
             int received = 0;
+            List<Exception> errors = new List<Exception>();
             using (MicrophoneCapturer capturer = new MicrophoneCapturer(8000, 1, false))
             {
+                capturer.CaptureError += errors.Add;
                 capturer.AudioCaptured += block => Interlocked.Add(ref received, block.Length);
                 capturer.Start();
                 Thread.Sleep(300);
@@ -56,6 +58,7 @@ namespace Telrorix.Tests.MCapture
                 capturer.Stop();
                 Assert.True(afterStop > 0);
                 Assert.True(received > afterStop);
+                Assert.Empty(errors);
             }
         }
 
