@@ -28,7 +28,7 @@ namespace Telrorix.Tests.MCapture
         }
 
         [Fact]
-        public void FramesShowTheWindowOnScreenAndZoomToTheirSize()
+        public void FramesShowTheWindowAndTheCursorOnScreenAndZoomToTheirSize()
         {
             using (Form form = new Form { BackColor = Color.Lime, FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(100, 100, 200, 150) })
             {
@@ -45,6 +45,10 @@ namespace Telrorix.Tests.MCapture
 
                 Bitmap zoomed = FirstFrame(new DesktopVideoCapturer(0, true, 32));
                 Assert.Equal(new Size(32, 32), zoomed.Size);
+
+                Bitmap screen = FirstFrame(new DesktopVideoCapturer(0, true));
+                Point tip = Cursor.Position;
+                Assert.Equal(Color.Red.ToArgb(), screen.GetPixel(tip.X + 1, tip.Y + 4).ToArgb());
             }
         }
 
