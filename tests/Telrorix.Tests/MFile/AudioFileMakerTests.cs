@@ -8,6 +8,19 @@ namespace Telrorix.Tests.MFile
 {
     public class AudioFileMakerTests
     {
+        /// <summary>A second of tone at 44100 Hz through the maker, and the file it writes.</summary>
+        private static byte[] Encode(string extension, AudioCodecType codec, int channels)
+        {
+            string path = TestFiles.NewPath(extension);
+            using (AudioFileMaker maker = new AudioFileMaker())
+            {
+                maker.Initialize(path, codec, 44100, channels);
+                maker.AddAudioFrame(TestFiles.Tone(44100, channels, 1));
+                maker.Close(true);
+            }
+            return File.ReadAllBytes(path);
+        }
+
         [Fact]
         public void PcmGoesIntoAWaveFileWithItsHeader()
         {
@@ -49,14 +62,7 @@ namespace Telrorix.Tests.MFile
         [Fact]
         public void AacGivesAdtsFramesOfTheRateAndChannels()
         {
-            string path = TestFiles.NewPath(".aac");
-            using (AudioFileMaker maker = new AudioFileMaker())
-            {
-                maker.Initialize(path, AudioCodecType.AAC, 44100, 2);
-                maker.AddAudioFrame(TestFiles.Tone(44100, 2, 1));
-                maker.Close(true);
-            }
-            byte[] file = File.ReadAllBytes(path);
+            byte[] file = Encode(".aac", AudioCodecType.AAC, 2);
             int frames = 0;
             for (int offset = 0; offset < file.Length; frames++)
             {
@@ -73,14 +79,7 @@ namespace Telrorix.Tests.MFile
         [Fact]
         public void Mp3GivesMpegAudioFramesOfTheRateAndChannels()
         {
-            string path = TestFiles.NewPath(".mp3");
-            using (AudioFileMaker maker = new AudioFileMaker())
-            {
-                maker.Initialize(path, AudioCodecType.MP3, 44100, 1);
-                maker.AddAudioFrame(TestFiles.Tone(44100, 1, 1));
-                maker.Close(true);
-            }
-            byte[] file = File.ReadAllBytes(path);
+            byte[] file = Encode(".mp3", AudioCodecType.MP3, 1);
             int frames = 0;
             for (int offset = 0; offset < file.Length; frames++)
             {
