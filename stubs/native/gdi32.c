@@ -1,12 +1,10 @@
 /*
- * Stand-in for gdi32.dll (not Windows code): memory DCs and bitmaps, and BitBlt copying from a
- * window DC of the user32 stand-in (the X display) or a memory DC into a memory DC or into the
- * GDI+ graphics that libgdiplus hands out as an HDC. Only the calls that the project declares
- * are written: BitBlt, CreateCompatibleDC, CreateCompatibleBitmap, SelectObject, DeleteDC,
- * DeleteObject.
+ * Stand-in for gdi32.dll (not Windows code): BitBlt copying from a window DC of the user32
+ * stand-in (the X display) into the GDI+ graphics that libgdiplus hands out as an HDC. DeleteDC
+ * and DeleteObject are called with no handle and do nothing.
  */
 #include <stdlib.h>
-#include <string.h>
+#include <stdint.h>
 #include <X11/Xlib.h>
 #include <X11/Xutil.h>
 #include "dc.h"
@@ -69,101 +67,33 @@ static void read_window(dc_t *dc, int x, int y, int width, int height, uint32_t 
 	XUnlockDisplay(dc->display);
 }
 
-/* Copies between a pixel buffer and a bitmap; to_bitmap picks the direction. */
-static void copy_bitmap(bitmap_t *bitmap, int x, int y, int width, int height, uint32_t *pixels, int to_bitmap)
-{
-	for (int row = 0; row < height; row++)
-		for (int col = 0; col < width; col++) {
-			int bx = x + col, by = y + row;
-			if (bx < 0 || by < 0 || bx >= bitmap->width || by >= bitmap->height)
-				continue;
-			if (to_bitmap)
-				bitmap->pixels[by * bitmap->width + bx] = pixels[row * width + col];
-			else
-				pixels[row * width + col] = bitmap->pixels[by * bitmap->width + bx];
-		}
-}
-
 int BitBlt(void *hdcDest, int xDest, int yDest, int width, int height, void *hdcSource, int xSource, int ySource, int operation)
 {
-	dc_t *source = own_dc(hdcSource), *dest = own_dc(hdcDest);
+	dc_t *source = own_dc(hdcSource);
 	if (source == NULL || hdcDest == NULL || width <= 0 || height <= 0)
-		return 0;
-	if ((source->kind == DC_MEMORY && source->bitmap == NULL) || (dest != NULL && (dest->kind != DC_MEMORY || dest->bitmap == NULL)))
 		return 0;
 	uint32_t *pixels = calloc((size_t)width * height, sizeof(uint32_t));
 	for (size_t i = 0; i < (size_t)width * height; i++)
 		pixels[i] = 0xFF000000u;
-	if (source->kind == DC_WINDOW)
-		read_window(source, xSource, ySource, width, height, pixels);
-	else
-		copy_bitmap(source->bitmap, xSource, ySource, width, height, pixels, 0);
-	int result = 1;
-	if (dest != NULL) {
-		copy_bitmap(dest->bitmap, xDest, yDest, width, height, pixels, 1);
-	} else {
-		/* libgdiplus's HDC is its graphics: release it, draw, and take it again. */
-		void *image = NULL, *hdc = NULL;
-		GdipReleaseDC(hdcDest, hdcDest);
-		result = GdipCreateBitmapFromScan0(width, height, width * 4, PixelFormat32bppARGB, (unsigned char *)pixels, &image) == 0
-			&& GdipDrawImageRectI(hdcDest, image, xDest, yDest, width, height) == 0;
-		if (image != NULL)
-			GdipDisposeImage(image);
-		GdipGetDC(hdcDest, &hdc);
-	}
+	read_window(source, xSource, ySource, width, height, pixels);
+	/* libgdiplus's HDC is its graphics: release it, draw, and take it again. */
+	void *image = NULL, *hdc = NULL;
+	GdipReleaseDC(hdcDest, hdcDest);
+	int result = GdipCreateBitmapFromScan0(width, height, width * 4, PixelFormat32bppARGB, (unsigned char *)pixels, &image) == 0
+		&& GdipDrawImageRectI(hdcDest, image, xDest, yDest, width, height) == 0;
+	if (image != NULL)
+		GdipDisposeImage(image);
+	GdipGetDC(hdcDest, &hdc);
 	free(pixels);
 	return result;
 }
 
-void *CreateCompatibleDC(void *hdc)
-{
-	dc_t *dc = calloc(1, sizeof(dc_t));
-	dc->magic = DC_MAGIC;
-	dc->kind = DC_MEMORY;
-	return dc;
-}
-
-void *CreateCompatibleBitmap(void *hdc, int width, int height)
-{
-	if (hdc == NULL || width <= 0 || height <= 0)
-		return NULL;
-	bitmap_t *bitmap = calloc(1, sizeof(bitmap_t));
-	bitmap->magic = BITMAP_MAGIC;
-	bitmap->width = width;
-	bitmap->height = height;
-	bitmap->pixels = calloc((size_t)width * height, sizeof(uint32_t));
-	return bitmap;
-}
-
-/* Selects a bitmap into a memory DC and gives back the one selected before. */
-void *SelectObject(void *hdc, void *handle)
-{
-	dc_t *dc = own_dc(hdc);
-	bitmap_t *bitmap = handle;
-	if (dc == NULL || dc->kind != DC_MEMORY || bitmap == NULL || bitmap->magic != BITMAP_MAGIC)
-		return NULL;
-	bitmap_t *previous = dc->bitmap;
-	dc->bitmap = bitmap;
-	return previous;
-}
-
 int DeleteDC(void *hdc)
 {
-	dc_t *dc = own_dc(hdc);
-	if (dc == NULL || dc->kind != DC_MEMORY)
-		return 0;
-	dc->magic = 0;
-	free(dc);
-	return 1;
+	return 0;
 }
 
 int DeleteObject(void *handle)
 {
-	bitmap_t *bitmap = handle;
-	if (bitmap == NULL || bitmap->magic != BITMAP_MAGIC)
-		return 0;
-	bitmap->magic = 0;
-	free(bitmap->pixels);
-	free(bitmap);
-	return 1;
+	return 0;
 }

@@ -1,7 +1,7 @@
 /* Stand-in for OMFile3.dll, the AAC encoder library behind AacEncoderNative (not to be had here).
  * It offers the five functions as the declarations give them, the configuration passed by value,
  * and encodes 16-bit PCM through libavcodec's AAC encoder: one frame of 1024 samples a channel a
- * call, given back raw or with an ADTS header as configured. */
+ * call, given back with an ADTS header. */
 #include <stdlib.h>
 #include <string.h>
 #include <libavcodec/avcodec.h>
@@ -45,7 +45,7 @@ faacEncConfiguration faacEncGetCurrentConfiguration(void *handle)
 int faacEncSetConfiguration(void *handle, faacEncConfiguration config)
 {
     Encoder *e = handle;
-    if (config.inputFormat != 1 || config.aacObjectType != 2 || config.outputFormat > 1 || e->ctx)
+    if (config.inputFormat != 1 || config.aacObjectType != 2 || config.outputFormat != 1 || e->ctx)
         return 0;
     e->config = config;
     return 1;
@@ -100,26 +100,23 @@ int faacEncEncode(void *handle, const unsigned char *input, unsigned int sampleC
         return 0;
     if (got < 0)
         return -1;
-    int header = e->config.outputFormat == 1 ? 7 : 0;
-    int length = e->packet->size + header;
+    int length = e->packet->size + 7;
     if ((unsigned int)length > outputSize) {
         av_packet_unref(e->packet);
         return -1;
     }
-    if (header) {
-        static const int rates[] = {96000, 88200, 64000, 48000, 44100, 32000, 24000, 22050, 16000, 12000, 11025, 8000, 7350};
-        int index = 0;
-        while (index < 12 && rates[index] != (int)e->sampleRate)
-            index++;
-        output[0] = 0xFF;
-        output[1] = e->config.mpegVersion == 1 ? 0xF9 : 0xF1;
-        output[2] = ((e->config.aacObjectType - 1) << 6) | (index << 2) | (e->channels >> 2);
-        output[3] = ((e->channels & 3) << 6) | (length >> 11);
-        output[4] = (length >> 3) & 0xFF;
-        output[5] = ((length & 7) << 5) | 0x1F;
-        output[6] = 0xFC;
-    }
-    memcpy(output + header, e->packet->data, e->packet->size);
+    static const int rates[] = {96000, 88200, 64000, 48000, 44100, 32000, 24000, 22050, 16000, 12000, 11025, 8000, 7350};
+    int index = 0;
+    while (index < 12 && rates[index] != (int)e->sampleRate)
+        index++;
+    output[0] = 0xFF;
+    output[1] = 0xF1;
+    output[2] = ((e->config.aacObjectType - 1) << 6) | (index << 2) | (e->channels >> 2);
+    output[3] = ((e->channels & 3) << 6) | (length >> 11);
+    output[4] = (length >> 3) & 0xFF;
+    output[5] = ((length & 7) << 5) | 0x1F;
+    output[6] = 0xFC;
+    memcpy(output + 7, e->packet->data, e->packet->size);
     av_packet_unref(e->packet);
     return length;
 }

@@ -1,16 +1,15 @@
 /*
  * Stand-in for user32.dll (not Windows code): the desktop window and its DC on the X display
  * named by DISPLAY (Xvfb), and the display modes of that X screen. Only the calls that the
- * project declares are written: GetDesktopWindow, GetWindowDC, ReleaseDC, EnumDisplaySettings.
+ * project makes are written: GetDesktopWindow, GetWindowDC, ReleaseDC, EnumDisplaySettings.
  */
+#include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
 #include <X11/Xlib.h>
 #include <X11/extensions/Xrandr.h>
 #include "dc.h"
 
-#define ENUM_CURRENT_SETTINGS -1
-#define ENUM_REGISTRY_SETTINGS -2
 #define DM_BITSPERPEL 0x40000
 #define DM_PELSWIDTH 0x80000
 #define DM_PELSHEIGHT 0x100000
@@ -52,7 +51,6 @@ void *GetWindowDC(void *hwnd)
 		return NULL;
 	dc_t *dc = calloc(1, sizeof(dc_t));
 	dc->magic = DC_MAGIC;
-	dc->kind = DC_WINDOW;
 	dc->display = display;
 	dc->window = (Window)(uintptr_t)hwnd;
 	return dc;
@@ -61,18 +59,18 @@ void *GetWindowDC(void *hwnd)
 int ReleaseDC(void *hwnd, void *hdc)
 {
 	dc_t *dc = hdc;
-	if (dc == NULL || dc->magic != DC_MAGIC || dc->kind != DC_WINDOW)
+	if (dc == NULL || dc->magic != DC_MAGIC)
 		return 0;
 	dc->magic = 0;
 	free(dc);
 	return 1;
 }
 
-/* The X screen has one mode: index 0, which is also the current and the registry settings. */
+/* The X screen has one mode: index 0. */
 int EnumDisplaySettings(const char *deviceName, int modeIndex, devmode_t *mode)
 {
 	Display *d = open_display();
-	if (d == NULL || (modeIndex != 0 && modeIndex != ENUM_CURRENT_SETTINGS && modeIndex != ENUM_REGISTRY_SETTINGS))
+	if (d == NULL || modeIndex != 0)
 		return 0;
 	int screen = DefaultScreen(d);
 	short size = mode->size;

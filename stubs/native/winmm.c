@@ -187,8 +187,6 @@ static void *pace_queue(Device *d, int input)
 
 static void *wave_in_thread(void *arg) { return pace_queue(arg, 1); }
 
-uint32_t waveInGetNumDevs(void) { return getenv("WINMM_WAVEIN_FILE") ? 1 : 0; }
-
 uint32_t waveInOpen(void **handle, uintptr_t deviceId, const WaveFormatEx *format, Callback callback, uintptr_t instance, uint32_t flags)
 {
     const char *path = getenv("WINMM_WAVEIN_FILE");
@@ -242,8 +240,6 @@ uint32_t waveInClose(Device *d)
 
 static void *wave_out_thread(void *arg) { return pace_queue(arg, 0); }
 
-uint32_t waveOutGetNumDevs(void) { return 1; }
-
 uint32_t waveOutOpen(void **handle, uintptr_t deviceId, const WaveFormatEx *format, Callback callback, uintptr_t instance, uint32_t flags)
 {
     if (deviceId != 0 && deviceId != (uint32_t)-1)
@@ -261,10 +257,6 @@ uint32_t waveOutOpen(void **handle, uintptr_t deviceId, const WaveFormatEx *form
 uint32_t waveOutPrepareHeader(Device *d, WaveHdr *h, uint32_t size) { h->flags |= WHDR_PREPARED; return 0; }
 uint32_t waveOutUnprepareHeader(Device *d, WaveHdr *h, uint32_t size) { h->flags &= ~WHDR_PREPARED; return 0; }
 uint32_t waveOutWrite(Device *d, WaveHdr *h, uint32_t size) { return d ? enqueue(d, h) : MMSYSERR_INVALHANDLE; }
-uint32_t waveOutPause(Device *d) { return MMSYSERR_NOERROR; }
-uint32_t waveOutRestart(Device *d) { return MMSYSERR_NOERROR; }
-uint32_t waveOutSetVolume(Device *d, uint32_t volume) { return MMSYSERR_NOERROR; }
-uint32_t waveOutGetVolume(Device *d, uint32_t *volume) { *volume = 0xFFFFFFFF; return MMSYSERR_NOERROR; }
 
 uint32_t waveOutReset(Device *d)
 {

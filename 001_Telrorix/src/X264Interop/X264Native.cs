@@ -16,7 +16,6 @@ namespace X264Interop
     internal const int ParamWidth = 28;
     internal const int ParamHeight = 32;
     // Offsets inside x264_picture_t.
-    internal const int PictureKeyframe = 12;
     internal const int PicturePts = 16;
     internal const int PictureStride = 48;
     internal const int PicturePlane = 64;

@@ -1,7 +1,10 @@
 namespace RecordArchive
 {
-    internal partial class JournalWriter : ArchiveWriterBase
+    internal class JournalWriter : ArchiveWriterBase
     {
+        public JournalWriter(string path, NAudio.Wave.WaveFormat format) : base(path, format)
+        {
+        }
         internal static void AddEntry(object table, object entry)
         {
             ((Archive.EntryTable)table).AddEntry((Entry)entry);

@@ -3,9 +3,13 @@ using Archive;
 
 namespace Resolution
 {
-  internal partial class TargetResolver : ContentSource
+  internal class TargetResolver : ContentSource
   {
     private object target;
+
+    public TargetResolver(string path) : base(path)
+    {
+    }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     [SpecialName]

@@ -86,8 +86,6 @@ namespace App.Serialization2
 
         public override void Write(BinaryWriter writer, BindingInfo item)
         {
-            writer.Write(item.Kind);
-            writer.Write(item.Amount);
         }
 
         public void Load(RecordHeader[] samples)
@@ -119,12 +117,9 @@ namespace App.Serialization2
     }
 }
 
+// ArchiveRecord names this namespace; nothing of it is called.
 namespace cupXaAKl2favBbDKjf7
 {
-    // ArchiveRecord names this namespace; nothing of it is called.
-    internal static class NamespaceMarker
-    {
-    }
 }
 
 namespace aC0FAFKryoGlBgRVgNU
@@ -143,8 +138,6 @@ namespace aC0FAFKryoGlBgRVgNU
 
         public override void Write(BinaryWriter writer, yJkvmxvoZP6BWpNwTSj.VersionInfo item)
         {
-            writer.Write(item.generatorIndex);
-            writer.Write(item.modulatorIndex);
         }
 
         /// <summary>Each zone takes the modulators and generators from its own up to the next zone's.</summary>
@@ -205,13 +198,6 @@ namespace App.Segments
 
         public override void Write(BinaryWriter writer, Segment item)
         {
-            byte[] name = new byte[20];
-            NAudio.Utils.ByteEncoding.Instance.GetBytes(item.Name ?? "", 0, Math.Min(20, (item.Name ?? "").Length), name, 0);
-            writer.Write(name);
-            writer.Write(item.Number);
-            writer.Write(item.Bank);
-            writer.Write(item.zoneIndex);
-            writer.Write(new byte[12]);
         }
 
         /// <summary>Each preset takes the zones from its own index up to the next preset's.</summary>
@@ -252,7 +238,7 @@ namespace Ykn3Glv9cvCYKoWakPH
 
 namespace App.Packing
 {
-    /// <summary>A modulator source from its 16 bits: index, continuous flag, direction, polarity, curve.</summary>
+    /// <summary>A modulator source: its 16 bits.</summary>
     internal class PackedHeader
     {
         public readonly ushort Raw;
@@ -261,12 +247,6 @@ namespace App.Packing
         {
             Raw = raw;
         }
-
-        public int Index => Raw & 0x7F;
-        public bool IsController => (Raw & 0x80) != 0;
-        public bool IsDescending => (Raw & 0x100) != 0;
-        public bool IsBipolar => (Raw & 0x200) != 0;
-        public int Curve => Raw >> 10;
     }
 }
 

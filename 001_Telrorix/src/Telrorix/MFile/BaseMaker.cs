@@ -48,10 +48,6 @@ namespace Telrorix.MFile
             }
             set
             {
-                if (value <= 0)
-                {
-                    throw new ArgumentOutOfRangeException(nameof(value), "The video queue needs room for one frame at least.");
-                }
                 videoQueueSize = value;
                 if (Target != null)
                 {
@@ -81,23 +77,11 @@ namespace Telrorix.MFile
         }
 
         /// <summary>
-        /// Checks the settings and normalises them where the encoder needs it (4:2:0 video takes
-        /// an even width and height), then gives them back through the ref parameters and info.
+        /// Normalises the settings where the encoder needs it (4:2:0 video takes an even width
+        /// and height), then gives them back through the ref parameters and info.
         /// </summary>
         internal void CreatePreInitialize(string filePath, ref int videoWidth, ref int videoHeight, ref int videoFrameRate, VideoQuality videoQuality, ref int audioSampleRate, ref int audioChannelCount, out VideoFileMakerInfo info, bool autoSyncToAudio)
         {
-            if (string.IsNullOrEmpty(filePath))
-            {
-                throw new ArgumentException("A file path is needed.", nameof(filePath));
-            }
-            if (videoWidth < 2 || videoHeight < 2 || videoFrameRate <= 0 || audioSampleRate <= 0)
-            {
-                throw new ArgumentException("Width and height must be 2 or more, frame rate and sample rate above 0.");
-            }
-            if (audioChannelCount != 1 && audioChannelCount != 2)
-            {
-                throw new ArgumentException("Audio has 1 or 2 channels.", nameof(audioChannelCount));
-            }
             videoWidth &= ~1;
             videoHeight &= ~1;
             info = new VideoFileMakerInfo

@@ -1,5 +1,5 @@
-// Obfuscator plumbing: the one-line hooks that the missing halves of partial classes held, and
-// the static start-up hooks. None of them has any work to do in this source.
+// The hooks that these partial classes call on each new instance from their constructors, and
+// the start-up hooks that the static constructors call. None of them has any work to do.
 namespace App.Bootstrap
 {
     internal static class Bootstrapper

@@ -1,0 +1,34 @@
+using System.IO;
+
+namespace Gb8tHsv8Ut0X56ClSDE
+{
+    /// <summary>
+    /// The small block header before each part of the map file: a 32-bit length and that many
+    /// bytes of name or data.
+    /// </summary>
+    internal class ValueWrapper
+    {
+        private readonly byte[] data;
+
+        private ValueWrapper(byte[] data)
+        {
+            this.data = data;
+        }
+
+        internal static ValueWrapper yQUGmTtAaP(BinaryReader reader)
+        {
+            return new ValueWrapper(reader.ReadBytes(reader.ReadInt32()));
+        }
+
+        /// <summary>The length of the block.</summary>
+        internal int U0lGIJ5S7D()
+        {
+            return data.Length;
+        }
+
+        public override string ToString()
+        {
+            return NAudio.Utils.ByteEncoding.Instance.GetString(data);
+        }
+    }
+}
