@@ -66,11 +66,11 @@ int ReleaseDC(void *hwnd, void *hdc)
 	return 1;
 }
 
-/* The X screen has one mode: index 0. */
+/* The X screen has one mode: index 0, which is also the current one (-1, ENUM_CURRENT_SETTINGS). */
 int EnumDisplaySettings(const char *deviceName, int modeIndex, devmode_t *mode)
 {
 	Display *d = open_display();
-	if (d == NULL || modeIndex != 0)
+	if (d == NULL || (modeIndex != 0 && modeIndex != -1))
 		return 0;
 	int screen = DefaultScreen(d);
 	short size = mode->size;

@@ -56,7 +56,7 @@ typedef struct {
     WaveHdr *queue[256];
     int count;
     FILE *file;
-    uint32_t bytesPerSec;
+    uint32_t bytesPerSec, deviceId;
     struct timespec started;
 } Device;
 
@@ -317,6 +317,7 @@ uint32_t midiInOpen(void **handle, uintptr_t deviceId, Callback callback, uintpt
     if (deviceId != 0)
         return MMSYSERR_BADDEVICEID;
     *handle = device_new(callback, instance, NULL, NULL);
+    ((Device *)*handle)->deviceId = deviceId;
     if (callback)
         callback(*handle, MIM_OPEN, instance, 0, 0);
     return MMSYSERR_NOERROR;
@@ -337,4 +338,12 @@ uint32_t midiInStart(Device *d)
 
 uint32_t midiInStop(Device *d) { stop_thread(d); return MMSYSERR_NOERROR; }
 uint32_t midiInReset(Device *d) { stop_thread(d); return MMSYSERR_NOERROR; }
+uint32_t midiInGetID(Device *d, uint32_t *deviceId)
+{
+    if (d == NULL)
+        return MMSYSERR_INVALHANDLE;
+    *deviceId = d->deviceId;
+    return MMSYSERR_NOERROR;
+}
+
 uint32_t midiInClose(Device *d) { device_free(d, MIM_CLOSE); return MMSYSERR_NOERROR; }

@@ -94,11 +94,14 @@ namespace AudioCapture
 
 		public void Stop()
 		{
-			// The check and flag change are not locked, so Stop can run concurrently with Start.
-			if (isCapturing)
+			// Locked as Start is, so a Stop cannot come between Start's flag and its recorder start.
+			lock (syncLock)
 			{
-				isCapturing = false;
-				((JL5zU7XFYupgUtghvO9)waveIn).Stop();
+				if (isCapturing)
+				{
+					isCapturing = false;
+					((JL5zU7XFYupgUtghvO9)waveIn).Stop();
+				}
 			}
 		}
 

@@ -146,8 +146,8 @@ namespace DesktopCapture
 			{
 				CbGeneric<Bitmap> handler = this.ImageCaptured;
 				// Rechecked inside the lock so no frame is delivered after Stop has cleared the
-				// token.
-				if (runningToken != null && handler != null)
+				// token, nor once a later Start has replaced it.
+				if (runningToken == running && handler != null)
 				{
 					handler((Bitmap)image);
 				}

@@ -37,14 +37,15 @@ namespace DisplaySettings
 		}
 
 		/// <summary>
-		/// Returns the first accepted mode, preferring among consecutive identical entries one
-		/// whose TTOption is positive; returns a default DeviceMode if none qualify.
+		/// Returns the current mode (index -1, ENUM_CURRENT_SETTINGS) when it is accepted, else the
+		/// first accepted mode, preferring among consecutive identical entries one whose TTOption
+		/// is positive; returns a default DeviceMode if none qualify.
 		/// </summary>
 		public static DeviceMode GetCurrentMode()
 		{
 			DeviceMode result = new DeviceMode();
 			bool hasMore = true;
-			for (int i = 0; hasMore; i++)
+			for (int i = -1; hasMore; i++)
 			{
 				DeviceMode mode = new DeviceMode();
 				// EnumDisplaySettings reads Size to know which structure version is passed, so it

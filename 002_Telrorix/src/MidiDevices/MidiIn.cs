@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Media;
 using System.Runtime.InteropServices;
+using System.Text;
 using MidiInterop;
 using MidiNative;
 using MidiEvents;
@@ -148,19 +149,29 @@ namespace MidiDevices
         {
         }
 
+        /// <summary>
+        /// The device id of the open device given as state.
+        /// </summary>
         internal static int GetId(object state)
         {
-            int count = MidiNativeMethods.MidiInGetNumDevs();
-            return count;
+            int id;
+            MidiDevice.CheckResult(MidiNativeMethods.MidiInGetId(((MidiDevice)state).handle, out id), "midiInGetID");
+            return id;
         }
 
         internal static void SetEnabled(bool flag, object state)
         {
         }
 
+        /// <summary>
+        /// Closes the input handle of the device given as state; a later Dispose does not close it
+        /// again.
+        /// </summary>
         internal static void Unregister(object state)
         {
-            MidiNativeMethods.MidiOutClose(MidiDevice.GetHandle(0));
+            MidiDevice device = (MidiDevice)state;
+            MidiNativeMethods.MidiInClose(device.handle);
+            device.handle = IntPtr.Zero;
         }
     }
     #endregion
@@ -282,7 +293,7 @@ namespace MidiInterop
         internal static extern MidiResult MidiInGetDevCaps(IntPtr deviceId, out DeviceCapabilities caps, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiInGetErrorText")]
-        internal static extern MidiResult MidiInGetErrorText(int error, string text, int size);
+        internal static extern MidiResult MidiInGetErrorText(int error, StringBuilder text, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiInGetID")]
         internal static extern MidiResult MidiInGetId(IntPtr handle, out int deviceId);
@@ -350,7 +361,7 @@ namespace MidiInterop
         internal static extern MidiResult MidiOutGetDevCaps(IntPtr deviceId, out MidiOutCaps caps, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetErrorText")]
-        internal static extern MidiResult MidiOutGetErrorText(IntPtr error, string text, int size);
+        internal static extern MidiResult MidiOutGetErrorText(IntPtr error, StringBuilder text, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetID")]
         internal static extern MidiResult MidiOutGetId(IntPtr handle, out int deviceId);

@@ -35,6 +35,29 @@ namespace Telrorix.Tests.MCapture
         }
 
         [Fact]
+        public void GetIdNamesTheOpenDeviceAndUnregisterClosesIt()
+        {
+            string path = TestFiles.NewPath(".midi");
+            File.WriteAllLines(path, new[] { "403C90 0", "003C80 300" });
+            Environment.SetEnvironmentVariable("WINMM_MIDIIN_FILE", path);
+            List<MidiEventArgs> received = new List<MidiEventArgs>();
+            using (MidiDevice device = new MidiDevice(0))
+            {
+                device.DataReceived += (sender, e) => { lock (received) received.Add(e); };
+                device.Open();
+                Assert.Equal(0, MidiDevice.GetId(device));
+                device.Start();
+                for (int i = 0; i < 100 && received.Count < 1; i++)
+                {
+                    Thread.Sleep(10);
+                }
+                MidiDevice.Unregister(device);
+                Thread.Sleep(400);
+            }
+            Assert.Single(received);
+        }
+
+        [Fact]
         public void ANoSuchDeviceIsReportedByCheckResult()
         {
             using (MidiDevice device = new MidiDevice(5))

@@ -26,11 +26,19 @@ namespace App.MediaEncoding
             MediaFoundationInterop.MFCreateSinkWriterFromURL(FileName, null, null, out iMFSinkWriter);
             // The stream takes the output type, its input is the provider's PCM, and writing must
             // begin before the first sample.
-            int streamIndex;
-            iMFSinkWriter.AddStream(((MediaTypeInfo)this.outputMediaType).MediaFoundationObject, out streamIndex);
-            iMFSinkWriter.SetInputMediaType(streamIndex, MediaFoundationApi.CreateMediaTypeFromWaveFormat(cbToProvideSamples.WaveFormat), null);
-            iMFSinkWriter.BeginWriting();
-            this.PerformEncode(iMFSinkWriter, streamIndex, cbToProvideSamples);
+            try
+            {
+                int streamIndex;
+                iMFSinkWriter.AddStream(((MediaTypeInfo)this.outputMediaType).MediaFoundationObject, out streamIndex);
+                iMFSinkWriter.SetInputMediaType(streamIndex, MediaFoundationApi.CreateMediaTypeFromWaveFormat(cbToProvideSamples.WaveFormat), null);
+                iMFSinkWriter.BeginWriting();
+                this.PerformEncode(iMFSinkWriter, streamIndex, cbToProvideSamples);
+            }
+            finally
+            {
+                // The writer holds the open file until it is released.
+                Marshal.ReleaseComObject(iMFSinkWriter);
+            }
         }
 
         private void PerformEncode(IMFSinkWriter writer, int streamIndex, AudioFormat sampleProvider)
@@ -49,7 +57,7 @@ namespace App.MediaEncoding
                 }
                 // Each sample starts where the previous one ended, so timestamps are the running
                 // total of converted durations.
-                position += this.ConvertOneBuffer(writer, streamIndex, sampleProvider, position, array);
+                position += this.ConvertOneBuffer(writer, streamIndex, sampleProvider, position, array, num);
             }
             // Flush then finalize must follow the last write, or the file is left without its
             // trailing data.
@@ -65,20 +73,20 @@ namespace App.MediaEncoding
             return 10000000L * byteCount / ((WaveFormat)waveFormat).AverageBytesPerSecond;
         }
 
-        private long ConvertOneBuffer(IMFSinkWriter writer, int streamIndex, AudioFormat sampleProvider, long position, byte[] data)
+        private long ConvertOneBuffer(IMFSinkWriter writer, int streamIndex, AudioFormat sampleProvider, long position, byte[] data, int count)
         {
-            IMFMediaBuffer buffer = MediaFoundationApi.CreateMemoryBuffer(data.Length);
+            IMFMediaBuffer buffer = MediaFoundationApi.CreateMemoryBuffer(count);
             IntPtr intPtr;
             int maxLength;
             int currentLength;
             buffer.Lock(out intPtr, out maxLength, out currentLength);
-            Marshal.Copy(data, 0, intPtr, data.Length);
+            Marshal.Copy(data, 0, intPtr, count);
             buffer.Unlock();
-            // The whole array is marked valid and timed, even when the last read filled only part
-            // of it.
-            buffer.SetCurrentLength(data.Length);
+            // Only the bytes read are marked valid and timed, so a short last read adds no stale
+            // bytes.
+            buffer.SetCurrentLength(count);
 
-            long num = BytesToPosition(data.Length, sampleProvider.WaveFormat);
+            long num = BytesToPosition(count, sampleProvider.WaveFormat);
             IMFSample sample = MediaFoundationApi.CreateSample();
             sample.AddBuffer(buffer);
             sample.SetSampleTime(position);

@@ -148,12 +148,19 @@ namespace Capture.Callbacks
                     // check and acquiring it.
                     if (this.isCapturing)
                     {
-                        // Copies exactly sampleSize bytes, so sampleSize must not exceed the
-                        // sample buffer behind pSample.
+                        // pSample is the media sample; its buffer holds the frame. Copies exactly
+                        // sampleSize bytes, so sampleSize must not exceed that buffer.
                         int nFrameBuflen = this.sampleSize;
                         frameBytes = new byte[nFrameBuflen];
 
-                        Marshal.Copy(pSample, frameBytes, 0, nFrameBuflen);
+                        object sample = Marshal.GetObjectForIUnknown(pSample);
+                        IntPtr buffer;
+                        ((IMediaSample)sample).GetPointer(out buffer);
+                        Marshal.Copy(buffer, frameBytes, 0, nFrameBuflen);
+                        if (Marshal.IsComObject(sample))
+                        {
+                            Marshal.ReleaseComObject(sample);
+                        }
 
                         this.frameCache.Add((byte[])frameBytes.Clone());
                     }

@@ -18,6 +18,17 @@ namespace Telrorix.MCapture.Engine.DShow.Core
     }
 
     /// <summary>
+    /// The DirectShow media sample (strmif.h) that SampleCB is handed, up to GetPointer, its first
+    /// method: the address of the sample's buffer.
+    /// </summary>
+    [ComImport, Guid("56A8689A-0AD4-11CE-B03A-0020AF0BA770"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    internal interface IMediaSample
+    {
+        [PreserveSig]
+        int GetPointer(out IntPtr ppBuffer);
+    }
+
+    /// <summary>
     /// AM_MEDIA_TYPE, as IAMStreamConfig passes it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
