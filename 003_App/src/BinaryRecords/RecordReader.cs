@@ -61,6 +61,7 @@ namespace BinaryRecords
             extraData = null;
             entries = new List<Records2.FileItem>();
             baseOffset = 0;
+            hasExtendedHeader = false;
 
             BinaryReader reader = new BinaryReader(BS);
 

@@ -45,9 +45,11 @@ namespace BlobCodec
                 byte value = array[i];
                 AppendFormatted(stringBuilder, LookupString(2828), value);
             }
-            // With an empty array this trims the last character of the heading text instead, and a
-            // null payload throws before reaching here.
-            SetLength(stringBuilder, GetLength(stringBuilder) - 1);
+            // An empty array leaves no separator to trim; a null payload throws before reaching here.
+            if (array.Length > 0)
+            {
+                SetLength(stringBuilder, GetLength(stringBuilder) - 1);
+            }
             return stringBuilder.ToString();
         }
         /// <summary>

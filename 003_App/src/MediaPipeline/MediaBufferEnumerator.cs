@@ -44,6 +44,7 @@ namespace MediaPipeline
             source = new SourceStream();
             if (!MediaObject.TestInputType(0, inputFormat))
             {
+                source.Dispose();
                 throw new ArgumentException((string)CryptoHelper.DecryptString(21878));
             }
             // The input type is tested and set before the output type, since DMOs generally refuse
@@ -54,6 +55,7 @@ namespace MediaPipeline
             outputFormat = new BlockReader(inputFormat.GetWidth(), inputFormat.GetHeight());
             if (!MediaObject.TestOutputType(0, outputFormat))
             {
+                source.Dispose();
                 throw new ArgumentException(string.Format((string)CryptoHelper.DecryptString(21930), outputFormat));
             }
             MediaObject.SetOutputType(0, outputFormat);

@@ -51,10 +51,9 @@ namespace ResourceArchive
         public ResourceEntry ReadNext()
         {
             BinaryReader reader = (BinaryReader)m_reader;
-            // A child header needs 8 bytes, so this only reads another block when more than 8
-            // bytes remain before the end of this block; a header that exactly fills the remaining
-            // space is not read.
-            if (reader.BaseStream.Position + 8L < m_mainFolderOffset + m_mainFolderSize)
+            // A child header needs 8 bytes, so this reads another block when at least 8 bytes
+            // remain before the end of this block; a header that exactly fills them is read.
+            if (reader.BaseStream.Position + 8L <= m_mainFolderOffset + m_mainFolderSize)
             {
                 ResourceEntry o = new ResourceEntry(reader);
                 o.Read();

@@ -150,9 +150,10 @@ namespace SliderWidgets
 
         public void SetValue(int value)
         {
-            // Nothing clamps the value or repaints here, so an out-of-range value puts the ratio
-            // outside 0..1. When minimum equals maximum the division gives Infinity or NaN.
+            // Nothing clamps the value here, so an out-of-range value puts the ratio outside 0..1.
+            // When minimum equals maximum the division gives Infinity or NaN.
             _ratio = (value - _minimum)/(float) (_maximum - _minimum);
+            Invalidate();
         }
 
         public Orientation GetOrientation()

@@ -29,10 +29,8 @@ namespace VarintCodec
             }
             set
             {
-                // The accepted range is 0 to 0x4000 inclusive, one more than two 7-bit bytes hold;
-                // 0x4000 passes but its bits are masked off when written, so it goes out as two
-                // zero bytes.
-                if (value < 0 || value > 0x4000)
+                // The accepted range is 0 to 0x3FFF, what two 7-bit bytes hold.
+                if (value < 0 || value > 0x3FFF)
                 {
                     throw new ArgumentOutOfRangeException((string)LookupString(2112), (string)LookupString(10460));
                 }
@@ -42,9 +40,9 @@ namespace VarintCodec
 
         public override int ComputeSize()
         {
-            // Adds the two 7-bit parts shifted to bits 8 and 16 rather than a fixed two bytes, so
-            // the result depends on the value: 200 gives 72<<8 plus 1<<16, i.e. 83968 over the
-            // base size.
+            // The packed short message: the base's status byte, then the two 7-bit parts as the
+            // data bytes at bits 8 and 16, in the order WriteTo writes them; 200 gives 72<<8 plus
+            // 1<<16.
             return base.ComputeSize() + ((currentValue & 0x7F) << 8) + ((currentValue >> 7 & 0x7F) << 16);
         }
 

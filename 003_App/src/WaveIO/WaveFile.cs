@@ -253,7 +253,7 @@ namespace WaveIO
                 FDataSize = new byte[4];
                 FFilePath = fileType;
 
-                ws = new FileStream(fileType, FileMode.Open);
+                ws = new FileStream(fileType, FileMode.Open, FileAccess.Read);
                 mr = new BinaryReader(ws);
 
                 FRIFF = mr.ReadBytes(4);
@@ -308,6 +308,13 @@ namespace WaveIO
             catch (Exception lbl)
             {
                 Console.Write(lbl.Message);
+                throw;
+            }
+            finally
+            {
+                // Closed here too when reading fails; closing twice does nothing.
+                mr?.Close();
+                ws?.Close();
             }
         }
 
@@ -341,9 +348,9 @@ namespace WaveIO
                 mw.Write(GetByteRate());
                 mw.Write(GetBlockAlign());
                 mw.Write(GetBitsPerSample());
-                // Unknown is zero when no extra format bytes were read, so those two bytes are
-                // written only when the source carried them.
-                if (Unknown != 0)
+                // The two extra format bytes go out whenever the format block is 18 bytes, as they
+                // were read, even when they are zero.
+                if (GetFormatSize() == 18)
                 {
                     mw.Write(Unknown);
                 }
@@ -367,6 +374,10 @@ namespace WaveIO
             {
                 Console.Write(lbl.Message);
                 return false;
+            }
+            finally
+            {
+                ms?.Close();
             }
         }
 

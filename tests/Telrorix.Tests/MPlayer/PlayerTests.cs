@@ -52,13 +52,15 @@ namespace Telrorix.Tests.MPlayer
             Assert.Equal(0, queue.Xd8OfI6JXe());
         }
 
-        private static string MakeWave(short[] samples)
+        /// <summary>A mono 16-bit wave file; formatSize 18 adds the two extra format bytes, zero.</summary>
+        private static string MakeWave(short[] samples, int formatSize = 16)
         {
             string path = TestFiles.NewPath(".wav");
             using (BinaryWriter w = new BinaryWriter(File.Create(path)))
             {
-                w.Write("RIFF".ToCharArray()); w.Write(36 + samples.Length * 2); w.Write("WAVEfmt ".ToCharArray());
-                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(22050); w.Write(44100); w.Write((short)2); w.Write((short)16);
+                w.Write("RIFF".ToCharArray()); w.Write(20 + formatSize + samples.Length * 2); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(formatSize); w.Write((short)1); w.Write((short)1); w.Write(22050); w.Write(44100); w.Write((short)2); w.Write((short)16);
+                w.Write(new byte[formatSize - 16]);
                 w.Write("data".ToCharArray()); w.Write(samples.Length * 2);
                 foreach (short s in samples) w.Write(s);
             }
@@ -83,10 +85,24 @@ namespace Telrorix.Tests.MPlayer
         }
 
         [Fact]
-        public void AMissingWaveFileHoldsNoSamples()
+        public void AWaveFileOpenElsewhereIsReadAndItsZeroExtraFormatBytesAreSaved()
         {
-            WaveFile wave = new WaveFile(TestFiles.NewPath(".wav"));
-            Assert.Null(wave.GetSamples());
+            short[] samples = { 1, -2, 3 };
+            string path = MakeWave(samples, 18);
+            string copy = TestFiles.NewPath(".wav");
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                WaveFile wave = new WaveFile(path);
+                Assert.Equal(samples, wave.GetSamples());
+                Assert.True(wave.Save(copy));
+            }
+            Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(copy));
+        }
+
+        [Fact]
+        public void AMissingWaveFileThrows()
+        {
+            Assert.Throws<FileNotFoundException>(() => new WaveFile(TestFiles.NewPath(".wav")));
         }
     }
 }

@@ -73,7 +73,17 @@ namespace App.Devices
             if (NativeMethods.MkParseDisplayName(pBindCtx, (string)m_Source, ref n, out pMoniker) == 0)
             {
                 Guid iid = typeof(IBaseFilter).GUID;
-                pMoniker.BindToObject(null, null, ref iid, out capObject);
+                try
+                {
+                    pMoniker.BindToObject(null, null, ref iid, out capObject);
+                }
+                catch
+                {
+                    // A failed bind releases both before the exception goes on.
+                    Marshal.ReleaseComObject(pMoniker);
+                    Marshal.ReleaseComObject(pBindCtx);
+                    throw;
+                }
                 // Released only on a successful parse, because pMoniker is not set otherwise.
                 Marshal.ReleaseComObject(pMoniker);
             }

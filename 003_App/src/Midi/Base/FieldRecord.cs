@@ -48,7 +48,7 @@ namespace KtDTElxijqdro3uqiP7
         {
             WriteLength(writer, (int)(AbsoluteTime - absoluteTime));
             absoluteTime = AbsoluteTime;
-            writer.Write(CommandCode == 0xFF || CommandCode == 0xF0 ? CommandCode : (byte)(CommandCode | (Channel - 1)));
+            writer.Write((byte)ComputeSize());
         }
 
         public virtual void WriteTo(ref long absoluteTime, BinaryWriter writer)
@@ -56,9 +56,13 @@ namespace KtDTElxijqdro3uqiP7
             Serialize(ref absoluteTime, writer);
         }
 
+        /// <summary>
+        /// The event as a short message: the status byte in the low byte, to which an event adds
+        /// its data bytes at bits 8 and 16.
+        /// </summary>
         public virtual int ComputeSize()
         {
-            return (int)AbsoluteTime ^ CommandCode << 8 ^ Channel << 16;
+            return CommandCode == 0xFF || CommandCode == 0xF0 ? CommandCode : CommandCode | (Channel - 1);
         }
 
         public string Header()

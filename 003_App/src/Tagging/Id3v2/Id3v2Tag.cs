@@ -141,6 +141,9 @@ namespace Tagging.Id3v2
 			// Each of the four size bytes carries 7 bits, so the size is rebuilt in base 128. For
 			// example, bytes 0,0,2,1 give 2*128+1 = 257 bytes of frames after the header.
 			size = header[6] * 2097152 + header[7] * 16384 + header[8] * 128 + header[9];
+			// The extended header's size bytes skipped above count in the declared size.
+			if ((header[5] & 64) == 64)
+				size -= 4;
 			remaining = stream.Length - GetPosition (stream);
 			// A declared size larger than what is left in the stream is cut down to the remaining
 			// bytes, so a short stream still gives a tag rather than a read past its end.
