@@ -125,6 +125,17 @@ namespace Telrorix.Tests.MFile
         }
 
         [Fact]
+        public void AMuxerDisposedWithoutCloseFinishesItsFile()
+        {
+            string path = TestFiles.NewPath(".mp4");
+            Mp4Muxing.Mp4Muxer muxer = new Mp4Muxing.Mp4Muxer();
+            muxer.SetAudioFormat(0x6B, null);
+            muxer.CreateOutput(path, 320, 240, 10, 44100, 1, true);
+            muxer.Dispose();
+            Assert.Contains("moov", Encoding.ASCII.GetString(File.ReadAllBytes(path)));
+        }
+
+        [Fact]
         public void AFrameThatCannotBeEncodedRaisesWriteErrorOccured()
         {
             List<string> errors = new List<string>();
