@@ -63,7 +63,7 @@ namespace Mp4Muxing
     /// <summary>
     /// Raised with a text message as the recording progresses.
     /// </summary>
-    public event Telrorix.MFile.CbGeneric1<string> ProgressChanged;
+    public event Telrorix.MFile.CbGeneric<string> ProgressChanged;
     private uint videoTimeScale = 1000;
     private uint audioTimeScale;
     private int frameRate;

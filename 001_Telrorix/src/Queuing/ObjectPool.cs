@@ -17,9 +17,9 @@ namespace Queuing
 
         int head;
 
-        CbGeneric1<T> objectBeDiscarded;
+        CbGeneric<T> objectBeDiscarded;
 
-        public event CbGeneric1<T> ObjectBeDiscarded
+        public event CbGeneric<T> ObjectBeDiscarded
         {
             add
             {

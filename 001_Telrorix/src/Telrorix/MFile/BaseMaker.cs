@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using qunLkTsJZo5fLl6a7r;
+using FrameSinking;
 
 namespace Telrorix.MFile
 {
@@ -13,7 +13,7 @@ namespace Telrorix.MFile
         internal FrameSink Target;
         internal bool autoDisposeVideoFrame = true;
         int videoQueueSize = 100;
-        CbGeneric1<string> writeErrorOccured;
+        CbGeneric<string> writeErrorOccured;
 
         /// <summary>
         /// Video frames which has been processed.
@@ -59,7 +59,7 @@ namespace Telrorix.MFile
         /// <summary>
         /// Writting file error occured.
         /// </summary>
-        public event CbGeneric1<string> WriteErrorOccured
+        public event CbGeneric<string> WriteErrorOccured
         {
             add
             {

@@ -3,5 +3,5 @@ namespace Telrorix.MFile
     /// <summary>
     /// One-argument callback, the type of the makers' events.
     /// </summary>
-    public delegate void CbGeneric1<T>(T obj);
+    public delegate void CbGeneric<T>(T obj);
 }

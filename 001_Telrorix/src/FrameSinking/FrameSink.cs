@@ -9,7 +9,7 @@ using Queuing;
 using Telrorix.MFile;
 using VideoEncoding;
 
-namespace qunLkTsJZo5fLl6a7r
+namespace FrameSinking
 {
     /// <summary>
     /// BaseMaker's sink: the bounded video queue, a worker that encodes each queued frame to
@@ -28,7 +28,7 @@ namespace qunLkTsJZo5fLl6a7r
         private readonly H264Encoder videoEncoder;
         private readonly IAudioEncoder audioEncoder;
         private readonly VideoFileMakerInfo info;
-        private readonly CbGeneric1<string> error;
+        private readonly CbGeneric<string> error;
         private readonly Thread worker;
         private readonly AutoResetEvent frameArrived = new AutoResetEvent(false);
         private readonly object encoding = new object();
@@ -45,7 +45,7 @@ namespace qunLkTsJZo5fLl6a7r
         /// Both VideoCodecType values write H.264, the only video track the MP4 writer offers;
         /// AAC and PcmWav (the PCM the caller gives) write AAC, MP3 writes MP3.
         /// </summary>
-        public FrameSink(VideoFileMakerInfo info, VideoCodecType videoCodec, AudioCodecType audioCodec, int queueSize, CbGeneric1<string> error)
+        public FrameSink(VideoFileMakerInfo info, VideoCodecType videoCodec, AudioCodecType audioCodec, int queueSize, CbGeneric<string> error)
         {
             this.info = info;
             this.error = error;
