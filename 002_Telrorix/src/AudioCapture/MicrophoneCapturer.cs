@@ -2,8 +2,7 @@ using System;
 using System.Threading;
 using ESBasic;
 using Telrorix.MCapture;
-using XUrNTFe0SasqXK0xl9r;
-using qk8pkiMEq1xxeanNnkG;
+using WaveRecording;
 
 namespace AudioCapture
 {
@@ -13,7 +12,7 @@ namespace AudioCapture
 
 		public event CbGeneric<Exception> CaptureError;
 
-		private object waveIn;
+		private WaveInRecorder waveIn;
 
 		private int sessionId;
 
@@ -63,32 +62,32 @@ namespace AudioCapture
 				{
 					// Recording is always 16-bit samples at the configured rate and channel count;
 					// the recorder is created once and reused across Start/Stop.
-					waveIn = new JL5zU7XFYupgUtghvO9(sampleRate, 16, channelCount);
-					((JL5zU7XFYupgUtghvO9)waveIn).yUE6QwIsmr += OnAudioCaptured;
-					((JL5zU7XFYupgUtghvO9)waveIn).HmM6uyJoVR += OnCaptureError;
+					waveIn = new WaveInRecorder(sampleRate, 16, channelCount);
+					waveIn.DataAvailable += OnAudioCaptured;
+					waveIn.RecordingStopped += OnCaptureError;
 				}
 				isCapturing = true;
-				((JL5zU7XFYupgUtghvO9)waveIn).Start();
+				waveIn.Start();
 			}
 		}
 
-		private void OnAudioCaptured(object sender, qk8pkiMEq1xxeanNnkG.ExceptionEventArgs args)
+		private void OnAudioCaptured(object sender, ExceptionEventArgs args)
 		{
 			// Copying the delegate first avoids a race with a handler unsubscribing between the
 			// check and the call.
 			CbGeneric<byte[]> handler = this.AudioCaptured;
 			if (handler != null)
 			{
-				handler(args.KPeqfqwZEE);
+				handler(args.Buffer);
 			}
 		}
 
-		private void OnCaptureError(object sender, XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs args)
+		private void OnCaptureError(object sender, RecordingStoppedEventArgs args)
 		{
 			CbGeneric<Exception> handler = this.CaptureError;
 			if (handler != null)
 			{
-				handler(args.KPeqfqwZEE);
+				handler(args.Exception);
 			}
 		}
 
@@ -100,7 +99,7 @@ namespace AudioCapture
 				if (isCapturing)
 				{
 					isCapturing = false;
-					((JL5zU7XFYupgUtghvO9)waveIn).Stop();
+					waveIn.Stop();
 				}
 			}
 		}
@@ -109,7 +108,7 @@ namespace AudioCapture
 		{
 			if (waveIn != null)
 			{
-				((JL5zU7XFYupgUtghvO9)waveIn).Dispose();
+				waveIn.Dispose();
 				waveIn = null;
 			}
 		}

@@ -4,7 +4,7 @@ using System.Threading;
 using ESBasic;
 using Telrorix.MCapture;
 using ScreenCapture;
-using pvFKFE7sYVMwNkASoMm;
+using DesktopCapture.Engine;
 
 namespace DesktopCapture
 {
@@ -16,7 +16,7 @@ namespace DesktopCapture
 
 		private object runningToken;
 
-		private object captureEngine;
+		private CaptureLoop captureEngine;
 
 		private int frameRate = 10;
 
@@ -72,19 +72,19 @@ namespace DesktopCapture
 
 		private Rectangle GetCaptureRegion(int screenIndex)
 		{
-			OOuyfbfZRS3k0MswT9x.atYcHRfPTieSPLRgDuer();
-			OOuyfbfZRS3k0MswT9x.r81cd5fuUT9AoVlfB09.nFTb6gfrNR(screenIndex);
-			if (OOuyfbfZRS3k0MswT9x.KWHOA0fz9DxDd2Cp99A != null && !OOuyfbfZRS3k0MswT9x.O595unfoO7IxFxqm3Hi.cQ3kG3CF7t9rGN714fBK(OOuyfbfZRS3k0MswT9x.KWHOA0fz9DxDd2Cp99A.Size))
+			ScreenBounds.Initialize();
+			ScreenBounds.Selector.Select(screenIndex);
+			if (ScreenBounds.SelectedArea != null && !ScreenBounds.AreaRules.CanCapture(ScreenBounds.SelectedArea.Size))
 			{
-				OOuyfbfZRS3k0MswT9x.r81cd5fuUT9AoVlfB09.nFTb6gfrNR(OOuyfbfZRS3k0MswT9x.O595unfoO7IxFxqm3Hi.sqGRdYCFfwMuYXDZEyEL(OOuyfbfZRS3k0MswT9x.KWHOA0fz9DxDd2Cp99A, OOuyfbfZRS3k0MswT9x.O595unfoO7IxFxqm3Hi.MaVAdbCFRHfXEciVqMtl(OOuyfbfZRS3k0MswT9x.r81cd5fuUT9AoVlfB09, isEmpty: true)));
+				ScreenBounds.Selector.Select(ScreenBounds.AreaRules.FallbackIndex(ScreenBounds.SelectedArea, ScreenBounds.AreaRules.WholeDesktopIndex(ScreenBounds.Selector, isEmpty: true)));
 			}
-			OOuyfbfZRS3k0MswT9x.udH2gqPsXMR9sQjDGtE(OOuyfbfZRS3k0MswT9x.KWHOA0fz9DxDd2Cp99A, out Rectangle rect);
+			ScreenBounds.GetBounds(ScreenBounds.SelectedArea, out Rectangle rect);
 			return rect;
 		}
 
 		private void InitializeCapturer(Rectangle region, bool showCursor)
 		{
-			OOuyfbfZRS3k0MswT9x.atYcHRfPTieSPLRgDuer();
+			ScreenBounds.Initialize();
 			regionCapturer = new ScreenRegionCapturer(region, showCursor);
 		}
 
@@ -111,10 +111,10 @@ namespace DesktopCapture
 				runningToken = new object();
 				// Frame rate and zoom size are read only here, so changing ZoomSize while running
 				// takes effect on the next Start.
-				captureEngine = new hNPFOV7bAB5CdPX1AHu(regionCapturer, frameRate, zoomSize);
-				((hNPFOV7bAB5CdPX1AHu)captureEngine).QQT6mNgkrD += OnImageCaptured;
-				((hNPFOV7bAB5CdPX1AHu)captureEngine).CaptureFailed += ex => CaptureError?.Invoke(ex);
-				((hNPFOV7bAB5CdPX1AHu)captureEngine).Start();
+				captureEngine = new CaptureLoop(regionCapturer, frameRate, zoomSize);
+				captureEngine.ImageCaptured += OnImageCaptured;
+				captureEngine.CaptureFailed += ex => CaptureError?.Invoke(ex);
+				captureEngine.Start();
 			}
 		}
 
@@ -126,7 +126,7 @@ namespace DesktopCapture
 				{
 					if (runningToken != null)
 					{
-						((hNPFOV7bAB5CdPX1AHu)captureEngine).Stop();
+						captureEngine.Stop();
 						runningToken = null;
 					}
 				}
@@ -158,7 +158,7 @@ namespace DesktopCapture
 		{
 			if (captureEngine != null)
 			{
-				((hNPFOV7bAB5CdPX1AHu)captureEngine).Dispose();
+				captureEngine.Dispose();
 			}
 			((ScreenRegionCapturer)regionCapturer).Dispose();
 		}

@@ -6,9 +6,6 @@ using System.Text;
 using MidiInterop;
 using MidiNative;
 using MidiEvents;
-using MidiResult = M8Kw0cZ6iffJnRySnX.MidiResult;
-using MidiOutCaps = I6q7sF4s6exKWIvJEbp.MidiOutCaps;
-using MidiDeviceInfo = rwapBUMBwjrHgX9gUq.MidiDeviceInfo;
 
 namespace MidiDevices
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace M8Kw0cZ6iffJnRySnX
+namespace MidiInterop
 {
     /// <summary>
     /// The multimedia result code (MMRESULT) of the winmm MIDI calls.
@@ -21,7 +21,7 @@ namespace M8Kw0cZ6iffJnRySnX
     }
 }
 
-namespace I6q7sF4s6exKWIvJEbp
+namespace MidiInterop
 {
     /// <summary>
     /// MIDIOUTCAPS, the capabilities of a MIDI output device.
@@ -42,7 +42,7 @@ namespace I6q7sF4s6exKWIvJEbp
     }
 }
 
-namespace rwapBUMBwjrHgX9gUq
+namespace MidiInterop
 {
     /// <summary>
     /// The manufacturer id of a MIDI device's capabilities.
@@ -53,7 +53,7 @@ namespace rwapBUMBwjrHgX9gUq
     }
 }
 
-namespace Gyigqa4qT3Tmmwlr0gv
+namespace MidiInterop
 {
     /// <summary>
     /// A MIDI short message, packed as winmm gives it: status in the low byte, then two data bytes.

@@ -5,7 +5,6 @@ using MidiEvents;
 using System;
 using System.Media;
 using System.Windows.Forms;
-using MidiMessageData = Gyigqa4qT3Tmmwlr0gv.MidiMessageData;
 
 
 namespace MidiEvents

@@ -5,11 +5,11 @@ namespace Recording
         /// <summary>
         /// WaveFormat is read-only here; the format changes only through SetWaveFormat.
         /// </summary>
-        Callbacks2.AudioFormat WaveFormat { get; }
-        void SetWaveFormat(Callbacks2.AudioFormat waveFormat);
+        NAudio.Wave.WaveFormat WaveFormat { get; }
+        void SetWaveFormat(NAudio.Wave.WaveFormat waveFormat);
         void StartRecording();
         void StopRecording();
-        event System.EventHandler<RecordingStoppedEventArgs> DataAvailable;
-        event System.EventHandler<ExceptionEventArgs> RecordingStopped;
+        event System.EventHandler<NAudio.Wave.WaveInEventArgs> DataAvailable;
+        event System.EventHandler<NAudio.Wave.StoppedEventArgs> RecordingStopped;
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using pvFKFE7sYVMwNkASoMm;
+using DesktopCapture.Engine;
 
 namespace ScreenCapture
 {
@@ -88,8 +88,8 @@ namespace ScreenCapture
 				BitBlt(hdc, 0, 0, captureRegion.Width, captureRegion.Height, desktopDc, captureRegion.Left, captureRegion.Top, CopyPixelOperation.SourceCopy);
 				if (captureCursor)
 				{
-					L4JUnxfZkv26prXHm0J.OOuUowfdjtSwefcB8Sy.r0F5JBWqpe(captureRegion.Width, captureRegion.Height, out Point cursorPosition, out Point hotSpot);
-					IY4Y3RB3GJ.MEzb5bJMEY(hdc, bitmapHandle, Color.Red.ToArgb(), false, cursorPosition, hotSpot);
+					MouseCursor.Reader.GetPosition(captureRegion.Width, captureRegion.Height, out Point cursorPosition, out Point hotSpot);
+					CursorPainter.DrawCursor(hdc, bitmapHandle, Color.Red.ToArgb(), false, cursorPosition, hotSpot);
 				}
 				// The HDC must be released before the Graphics is disposed or the Bitmap is used
 				// elsewhere.

@@ -1,35 +1,35 @@
 using System;
 using NAudio.Wave;
 
-namespace qk8pkiMEq1xxeanNnkG
+namespace WaveRecording
 {
     /// <summary>
     /// The wave-in recorder of MicrophoneCapturer: NAudio's WaveIn with a function callback on the
-    /// default device. yUE6QwIsmr carries each recorded block, HmM6uyJoVR a stop that an
+    /// default device. DataAvailable carries each recorded block, RecordingStopped a stop that an
     /// exception caused.
     /// </summary>
-    internal class JL5zU7XFYupgUtghvO9 : IDisposable
+    internal class WaveInRecorder : IDisposable
     {
         private readonly WaveIn waveIn;
 
-        public event EventHandler<ExceptionEventArgs> yUE6QwIsmr;
+        public event EventHandler<ExceptionEventArgs> DataAvailable;
 
-        public event EventHandler<XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs> HmM6uyJoVR;
+        public event EventHandler<RecordingStoppedEventArgs> RecordingStopped;
 
-        public JL5zU7XFYupgUtghvO9(int sampleRate, int bitsPerSample, int channels)
+        public WaveInRecorder(int sampleRate, int bitsPerSample, int channels)
         {
             waveIn = new WaveIn(WaveCallbackInfo.FunctionCallback()) { WaveFormat = new WaveFormat(sampleRate, bitsPerSample, channels) };
             waveIn.DataAvailable += (sender, e) =>
             {
                 byte[] block = new byte[e.BytesRecorded];
                 Buffer.BlockCopy(e.Buffer, 0, block, 0, block.Length);
-                yUE6QwIsmr?.Invoke(this, new ExceptionEventArgs { KPeqfqwZEE = block });
+                DataAvailable?.Invoke(this, new ExceptionEventArgs { Buffer = block });
             };
             waveIn.RecordingStopped += (sender, e) =>
             {
                 if (e.Exception != null)
                 {
-                    HmM6uyJoVR?.Invoke(this, new XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs { KPeqfqwZEE = e.Exception });
+                    RecordingStopped?.Invoke(this, new RecordingStoppedEventArgs { Exception = e.Exception });
                 }
             };
         }
@@ -45,7 +45,7 @@ namespace qk8pkiMEq1xxeanNnkG
             }
             catch (Exception ex)
             {
-                HmM6uyJoVR?.Invoke(this, new XUrNTFe0SasqXK0xl9r.RecordingStoppedEventArgs { KPeqfqwZEE = ex });
+                RecordingStopped?.Invoke(this, new RecordingStoppedEventArgs { Exception = ex });
             }
         }
 

@@ -1,7 +1,7 @@
 using NAudio.MediaFoundation;
 using NAudio.Wave;
 
-namespace n3qj9HMsMN8efB0ETwk
+namespace App.MediaEncoding
 {
     /// <summary>
     /// The output media type of SinkWriterEncoder: NAudio's Media Foundation media type.
@@ -14,7 +14,7 @@ namespace n3qj9HMsMN8efB0ETwk
     }
 }
 
-namespace XO6xq4oW3ky4Tu9rq8J
+namespace App.MediaEncoding
 {
     /// <summary>
     /// The sample source of SinkWriterEncoder: reads a wave provider a second at a time.

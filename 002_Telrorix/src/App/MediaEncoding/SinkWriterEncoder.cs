@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using n3qj9HMsMN8efB0ETwk;
-using XO6xq4oW3ky4Tu9rq8J;
 using NAudio.MediaFoundation;
 using NAudio.Wave;
 

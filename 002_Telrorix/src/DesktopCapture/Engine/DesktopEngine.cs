@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using ESBasic;
 using ScreenCapture;
 
-namespace pvFKFE7sYVMwNkASoMm
+namespace DesktopCapture.Engine
 {
     /// <summary>
     /// Base of the screen region capturer.
@@ -16,18 +16,18 @@ namespace pvFKFE7sYVMwNkASoMm
     }
 
     /// <summary>
-    /// Screen bounds for DesktopVideoCapturer: r81cd5fuUT9AoVlfB09 selects screen N, whose bounds
-    /// in desktop coordinates become KWHOA0fz9DxDd2Cp99A; N naming no screen selects the whole
+    /// Screen bounds for DesktopVideoCapturer: Selector selects screen N, whose bounds
+    /// in desktop coordinates become SelectedArea; N naming no screen selects the whole
     /// desktop, and so does a selected screen of no size.
     /// </summary>
-    internal static class OOuyfbfZRS3k0MswT9x
+    internal static class ScreenBounds
     {
         internal class ScreenSelector
         {
-            public void nFTb6gfrNR(int screenIndex)
+            public void Select(int screenIndex)
             {
                 Screen[] screens = Screen.AllScreens;
-                KWHOA0fz9DxDd2Cp99A = new ScreenArea(screenIndex >= 0 && screenIndex < screens.Length ? screens[screenIndex].Bounds : SystemInformation.VirtualScreen);
+                SelectedArea = new ScreenArea(screenIndex >= 0 && screenIndex < screens.Length ? screens[screenIndex].Bounds : SystemInformation.VirtualScreen);
             }
         }
 
@@ -43,34 +43,34 @@ namespace pvFKFE7sYVMwNkASoMm
             public Size Size => Bounds.Size;
         }
 
-        internal static class O595unfoO7IxFxqm3Hi
+        internal static class AreaRules
         {
             /// <summary>Whether a screen of this size can be captured.</summary>
-            public static bool cQ3kG3CF7t9rGN714fBK(Size size)
+            public static bool CanCapture(Size size)
             {
                 return size.Width > 0 && size.Height > 0;
             }
 
             /// <summary>The screen index to select instead of an area that cannot be captured.</summary>
-            public static int sqGRdYCFfwMuYXDZEyEL(ScreenArea area, int fallbackIndex)
+            public static int FallbackIndex(ScreenArea area, int fallbackIndex)
             {
                 return fallbackIndex;
             }
 
             /// <summary>The index that selects the whole desktop.</summary>
-            public static int MaVAdbCFRHfXEciVqMtl(ScreenSelector selector, bool isEmpty)
+            public static int WholeDesktopIndex(ScreenSelector selector, bool isEmpty)
             {
                 return isEmpty ? -1 : 0;
             }
         }
 
-        internal static readonly ScreenSelector r81cd5fuUT9AoVlfB09 = new ScreenSelector();
+        internal static readonly ScreenSelector Selector = new ScreenSelector();
 
-        internal static ScreenArea KWHOA0fz9DxDd2Cp99A;
+        internal static ScreenArea SelectedArea;
 
-        internal static void atYcHRfPTieSPLRgDuer() { }
+        internal static void Initialize() { }
 
-        internal static void udH2gqPsXMR9sQjDGtE(ScreenArea area, out Rectangle rect)
+        internal static void GetBounds(ScreenArea area, out Rectangle rect)
         {
             rect = area.Bounds;
         }
@@ -78,9 +78,9 @@ namespace pvFKFE7sYVMwNkASoMm
 
     /// <summary>
     /// The capture loop: every 1000/frameRate ms it captures the region, scales it to the zoom
-    /// size when one is set, and raises QQT6mNgkrD with the image; a failure raises CaptureFailed.
+    /// size when one is set, and raises ImageCaptured with the image; a failure raises CaptureFailed.
     /// </summary>
-    internal class hNPFOV7bAB5CdPX1AHu : IDisposable
+    internal class CaptureLoop : IDisposable
     {
         private readonly ScreenRegionCapturer capturer;
         private readonly int interval;
@@ -88,11 +88,11 @@ namespace pvFKFE7sYVMwNkASoMm
         private System.Threading.Timer timer;
         private int busy;
 
-        public event CbGeneric<object> QQT6mNgkrD;
+        public event CbGeneric<object> ImageCaptured;
 
         public event CbGeneric<Exception> CaptureFailed;
 
-        public hNPFOV7bAB5CdPX1AHu(object capturer, int frameRate, Size? zoomSize)
+        public CaptureLoop(object capturer, int frameRate, Size? zoomSize)
         {
             this.capturer = (ScreenRegionCapturer)capturer;
             interval = 1000 / frameRate;
@@ -126,7 +126,7 @@ namespace pvFKFE7sYVMwNkASoMm
                     image.Dispose();
                     image = zoomed;
                 }
-                QQT6mNgkrD?.Invoke(image);
+                ImageCaptured?.Invoke(image);
             }
             catch (Exception ex)
             {
@@ -165,11 +165,11 @@ namespace pvFKFE7sYVMwNkASoMm
     /// <summary>
     /// The cursor reader: the mouse position on the desktop and the cursor's hot spot.
     /// </summary>
-    internal static class L4JUnxfZkv26prXHm0J
+    internal static class MouseCursor
     {
-        internal static class OOuUowfdjtSwefcB8Sy
+        internal static class Reader
         {
-            public static void r0F5JBWqpe(int width, int height, out Point position, out Point hotSpot)
+            public static void GetPosition(int width, int height, out Point position, out Point hotSpot)
             {
                 position = Cursor.Position;
                 hotSpot = Point.Empty;
@@ -180,9 +180,9 @@ namespace pvFKFE7sYVMwNkASoMm
     /// <summary>
     /// The cursor painter: an arrow of the given colour whose tip (the hot spot) is at the position.
     /// </summary>
-    internal static class IY4Y3RB3GJ
+    internal static class CursorPainter
     {
-        public static void MEzb5bJMEY(IntPtr hdc, IntPtr bitmapHandle, int color, bool outlineOnly, Point position, Point hotSpot)
+        public static void DrawCursor(IntPtr hdc, IntPtr bitmapHandle, int color, bool outlineOnly, Point position, Point hotSpot)
         {
             int x = position.X - hotSpot.X;
             int y = position.Y - hotSpot.Y;
