@@ -367,15 +367,15 @@ namespace AudioSampleConversion
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static int GetChannelCount(object reader)
         {
-            // reader must be a Blocks.BlockReader. Any other object makes the cast throw
+            // reader must be a WaveFormat. Any other object makes the cast throw
             // InvalidCastException.
-            return ((Blocks.BlockReader)reader).GetChannelCount();
+            return ((NAudio.Wave.WaveFormat)reader).Channels;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static int GetBitsPerSample(object reader)
         {
-            return ((Blocks.BlockReader)reader).GetBitsPerSample();
+            return ((NAudio.Wave.WaveFormat)reader).BitsPerSample;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -5,6 +5,7 @@ using System.IO;
 using System.Diagnostics;
 
 using ESBasic;
+using NAudio.Wave;
 
 namespace BinaryRecords
 {
@@ -16,7 +17,7 @@ namespace BinaryRecords
 
         private long baseOffset;
 
-        private List<Records2.FileItem> entries;
+        private List<RiffChunk> entries;
 
         private readonly bool reportOverrun = false;
 
@@ -31,9 +32,9 @@ namespace BinaryRecords
             InitializeRuntime();
         }
 
-        public Blocks.BlockReader ExtraData()
+        public WaveFormat ExtraData()
         {
-            return (Blocks.BlockReader)extraData;
+            return (WaveFormat)extraData;
         }
 
         public long StartOffset()
@@ -46,7 +47,7 @@ namespace BinaryRecords
             return this.baseOffset;
         }
 
-        public List<Records2.FileItem> Entries()
+        public List<RiffChunk> Entries()
         {
             return entries;
         }
@@ -59,7 +60,7 @@ namespace BinaryRecords
             // -1 means no start record was found yet.
             startOffset = -1;
             extraData = null;
-            entries = new List<Records2.FileItem>();
+            entries = new List<RiffChunk>();
             baseOffset = 0;
             hasExtendedHeader = false;
 
@@ -126,7 +127,7 @@ namespace BinaryRecords
                         if (size > int.MaxValue)
                             throw new InvalidDataException((string)FormatText(Archive.Lookup.CryptoHelper.DecryptString(21436), int.MaxValue));
 
-                        entries.Add((Records2.FileItem)CreateEntry(BS, tag, (int)size));
+                        entries.Add((RiffChunk)CreateEntry(BS, tag, (int)size));
                     }
                     // Skipping by size happens whether or not the entry is collected, keeping the
                     // stream on the next record header.
@@ -164,9 +165,9 @@ namespace BinaryRecords
             ReadBytes8(read, size - 24);
         }
 
-        private static Records2.FileItem NewFileItem(object stream, int tag, int size)
+        private static RiffChunk NewFileItem(object stream, int tag, int size)
         {
-            return new Records2.FileItem(tag, size, GetPosition(stream));
+            return new RiffChunk(tag, size, GetPosition(stream));
         }
 
         private void ReadHeaderMarker(BinaryReader reader)
@@ -191,13 +192,13 @@ namespace BinaryRecords
         internal static void InitializeRuntime() { App.Bootstrap.Bootstrapper.NoOp(); }
         internal static uint ReadUInt32Value(object e) { return ((System.IO.BinaryReader)e).ReadUInt32(); }
         internal static int ReadInt32Value(object e) { return ((System.IO.BinaryReader)e).ReadInt32(); }
-        internal static int ToInt(object e) { return Conversion.NumberConverter.Ab2c6Rv6XC(e); }
+        internal static int ToInt(object e) { return NAudio.Utils.ChunkIdentifier.ChunkIdentifierToInt32((string)e); }
         internal static long GetStreamLength(object e) { return ((System.IO.Stream)e).Length; }
         internal static long MinLong(long e, long o) { return System.Math.Min(e, o); }
         internal static long GetPosition(object e) { return ((System.IO.Stream)e).Position; }
         internal static void SetPosition(object e, long o) { ((System.IO.Stream)e).Position = o; }
         internal static object FormatText(object e, object o) { return string.Format((string)e, o); }
-        internal static object ReadBlock(object e, int o) { return Blocks.BlockReader.byt5XXuEbA((System.IO.BinaryReader)e, o); }
+        internal static object ReadBlock(object e, int o) { return WaveFormat.FromFormatChunk((System.IO.BinaryReader)e, o); }
         internal static object FormatText4(object e, object o, object s, object @as) { return string.Format((string)e, o, s, @as); }
         internal static void DebugAssert(bool e, object o) { System.Diagnostics.Debug.Assert(e, (string)o); }
         internal static object CreateEntry(object e, int o, int s) { return NewFileItem(e, o, s); }

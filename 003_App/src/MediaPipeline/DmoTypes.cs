@@ -15,25 +15,11 @@ namespace MediaPipeline
     /// <summary>A frame decompressor: its output format, one frame at a time, and a reset.</summary>
     internal interface IBufferEnumerator : IDisposable
     {
-        BlockReader Current { get; }
+        WaveFormat Current { get; }
 
         int MoveNext(ISampleProvider provider, byte[] destination, int offset);
 
         void Reset();
-    }
-
-    /// <summary>A 16-bit wave format given by sample rate (width) and channels (height).</summary>
-    internal class BlockReader : WaveFormat
-    {
-        public BlockReader(int sampleRate, int channels) : base(sampleRate, channels)
-        {
-        }
-
-        public int GetWidth() => SampleRate;
-
-        public int GetHeight() => Channels;
-
-        public int GetBufferSize() => AverageBytesPerSecond;
     }
 
     /// <summary>One compressed frame: its bytes and length.</summary>
@@ -62,10 +48,10 @@ namespace MediaPipeline
 
     internal interface IMediaObject
     {
-        bool TestInputType(int stream, BlockReader format);
-        void SetInputType(int stream, BlockReader format);
-        bool TestOutputType(int stream, BlockReader format);
-        void SetOutputType(int stream, BlockReader format);
+        bool TestInputType(int stream, WaveFormat format);
+        void SetInputType(int stream, WaveFormat format);
+        bool TestOutputType(int stream, WaveFormat format);
+        void SetOutputType(int stream, WaveFormat format);
         void Flush();
         void ProcessInput(int stream, Telrorix.MPlayer.Engine.Dmo.IMediaBuffer buffer, SampleFlags flags, long timestamp, long duration);
         void ProcessOutput(BufferFlags flags, int count, MediaBuffer[] buffers);
@@ -81,10 +67,10 @@ namespace MediaPipeline
             this.mediaObject = mediaObject;
         }
 
-        public bool TestInputType(int stream, BlockReader format) => mediaObject.SupportsInputWaveFormat(stream, format);
-        public void SetInputType(int stream, BlockReader format) => mediaObject.SetInputWaveFormat(stream, format);
-        public bool TestOutputType(int stream, BlockReader format) => mediaObject.SupportsOutputWaveFormat(stream, format);
-        public void SetOutputType(int stream, BlockReader format) => mediaObject.SetOutputWaveFormat(stream, format);
+        public bool TestInputType(int stream, WaveFormat format) => mediaObject.SupportsInputWaveFormat(stream, format);
+        public void SetInputType(int stream, WaveFormat format) => mediaObject.SetInputWaveFormat(stream, format);
+        public bool TestOutputType(int stream, WaveFormat format) => mediaObject.SupportsOutputWaveFormat(stream, format);
+        public void SetOutputType(int stream, WaveFormat format) => mediaObject.SetOutputWaveFormat(stream, format);
         public void Flush() => mediaObject.Flush();
 
         public void ProcessInput(int stream, Telrorix.MPlayer.Engine.Dmo.IMediaBuffer buffer, SampleFlags flags, long timestamp, long duration)

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using Archive.Lookup;
+using NAudio.Wave;
 
 namespace MediaPipeline
 {
@@ -17,7 +18,7 @@ namespace MediaPipeline
         /// <summary>
         /// 输出格式
         /// </summary>
-        private BlockReader outputFormat;
+        private WaveFormat outputFormat;
 
         /// <summary>
         /// 输入缓冲区
@@ -38,7 +39,7 @@ namespace MediaPipeline
         /// 构造函数。检查并设置DMO的输入、输出格式，并分配缓冲区。
         /// </summary>
         /// <param name="inputFormat">输入格式</param>
-        public MediaBufferEnumerator(BlockReader inputFormat)
+        public MediaBufferEnumerator(WaveFormat inputFormat)
         {
             // The source must exist first, because every MediaObject access goes through it.
             source = new SourceStream();
@@ -52,7 +53,7 @@ namespace MediaPipeline
             MediaObject.SetInputType(0, inputFormat);
 
             // The output format keeps the input's width and height.
-            outputFormat = new BlockReader(inputFormat.GetWidth(), inputFormat.GetHeight());
+            outputFormat = new WaveFormat(inputFormat.SampleRate, inputFormat.Channels);
             if (!MediaObject.TestOutputType(0, outputFormat))
             {
                 source.Dispose();
@@ -61,14 +62,14 @@ namespace MediaPipeline
             MediaObject.SetOutputType(0, outputFormat);
 
             // Each buffer is sized from its own format, so the input and output sizes can differ.
-            writer = new OutputWriter(inputFormat.GetBufferSize());
-            outputBuffer = new MediaBuffer(outputFormat.GetBufferSize());
+            writer = new OutputWriter(inputFormat.AverageBytesPerSecond);
+            outputBuffer = new MediaBuffer(outputFormat.AverageBytesPerSecond);
         }
 
         /// <summary>
         /// 输出格式
         /// </summary>
-        public BlockReader Current
+        public WaveFormat Current
         {
             get { return outputFormat; }
         }

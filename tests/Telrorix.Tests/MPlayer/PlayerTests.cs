@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using NAudio.Wave;
 using Telrorix.MPlayer;
 using WaveIO;
 using Xunit;
@@ -25,20 +26,20 @@ namespace Telrorix.Tests.MPlayer
             Environment.SetEnvironmentVariable("WINMM_WAVEOUT_FILE", speaker);
             byte[] pcm = TestFiles.Tone(8000, 1, 0.3);
             // Built as AudioPlayer builds it: format, a queue of one second, the wave-out player.
-            Blocks.BlockReader format = new Blocks.BlockReader(8000, 16, 1);
-            eDhPSqsBSOEoNKkuiDi.sYno2LshercPDtZXrcC queue = new eDhPSqsBSOEoNKkuiDi.sYno2LshercPDtZXrcC(format, 1);
-            queue.UFwOGNrHh2(true);
-            using (RbHJMdMgfgohW01kFPT.Mt7Xx7M3spAESrEM7pi player = new RbHJMdMgfgohW01kFPT.Mt7Xx7M3spAESrEM7pi { DeviceNumber = 0 })
+            WaveFormat format = new WaveFormat(8000, 16, 1);
+            BufferedWaveProvider queue = new BufferedWaveProvider(format) { BufferDuration = TimeSpan.FromSeconds(1) };
+            queue.DiscardOnBufferOverflow = true;
+            using (WaveOut player = new WaveOut(WaveCallbackInfo.FunctionCallback()) { DeviceNumber = 0 })
             {
-                player.Vprtwmyisla(queue);
+                player.Init(queue);
                 player.Play();
-                queue.d98OMPlggv(pcm, 0, pcm.Length);
-                Assert.True(queue.Xd8OfI6JXe() > 0);
-                for (int i = 0; i < 100 && queue.Xd8OfI6JXe() > 0; i++)
+                queue.AddSamples(pcm, 0, pcm.Length);
+                Assert.True(queue.BufferedBytes > 0);
+                for (int i = 0; i < 100 && queue.BufferedBytes > 0; i++)
                 {
                     Thread.Sleep(20);
                 }
-                Assert.Equal(0, queue.Xd8OfI6JXe());
+                Assert.Equal(0, queue.BufferedBytes);
                 Thread.Sleep(400);
                 player.Stop();
             }
@@ -46,10 +47,10 @@ namespace Telrorix.Tests.MPlayer
             Assert.Contains(Enumerable.Range(0, played.Length - pcm.Length + 1), i => played.Skip(i).Take(pcm.Length).SequenceEqual(pcm));
 
             // One second holds 16000 bytes: what overflows is dropped, and Clear empties the queue.
-            queue.d98OMPlggv(new byte[20000], 0, 20000);
-            Assert.Equal(16000, queue.Xd8OfI6JXe());
-            queue.L5pOYbYsVq();
-            Assert.Equal(0, queue.Xd8OfI6JXe());
+            queue.AddSamples(new byte[20000], 0, 20000);
+            Assert.Equal(16000, queue.BufferedBytes);
+            queue.ClearBuffer();
+            Assert.Equal(0, queue.BufferedBytes);
         }
 
         /// <summary>A mono 16-bit wave file; formatSize 18 adds the two extra format bytes, zero.</summary>

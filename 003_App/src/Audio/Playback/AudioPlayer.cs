@@ -2,17 +2,17 @@ using System;
 using Telrorix.MPlayer;
 using App.Bootstrap;
 using App.Embedded;
-using Blocks;
+using NAudio.Wave;
 using TrialGuard;
 
 namespace Audio.Playback
 {
     partial class AudioPlayer : IAudioPlayer, IDisposable
     {
-        private eDhPSqsBSOEoNKkuiDi.sYno2LshercPDtZXrcC queue;
-        private T40E9tMQiqWMo8QCEiT.lpsPROMreX6MLvaFBIs player;
+        private BufferedWaveProvider queue;
+        private IWavePlayer player;
         int frameSize;
-        private BlockReader format;
+        private WaveFormat format;
         byte[] frameBuffer;
 
         public int FrameCountInQueue
@@ -22,7 +22,7 @@ namespace Audio.Playback
                 if (queue == null)
                     return 0;
                 else
-                    return queue.Xd8OfI6JXe() / frameSize;
+                    return queue.BufferedBytes / frameSize;
             }
         }
 
@@ -39,15 +39,15 @@ namespace Audio.Playback
             // Values below 1 are raised to 1, so the queue always gets a positive multiple.
             if (multiples < 1)
                 multiples = 1;
-            this.format = new BlockReader(samplesPerSec, bitsPerSample, channels);
-            this.queue = new eDhPSqsBSOEoNKkuiDi.sYno2LshercPDtZXrcC(this.format, multiples);
-            this.queue.UFwOGNrHh2(true);
+            this.format = new WaveFormat(samplesPerSec, bitsPerSample, channels);
+            this.queue = new BufferedWaveProvider(this.format) { BufferDuration = TimeSpan.FromSeconds(multiples) };
+            this.queue.DiscardOnBufferOverflow = true;
             // One frame holds 10 ms of audio, and the division truncates first. For example, 44100
             // Hz, 16-bit stereo gives 441 * 2 * 2 = 1764 bytes, and 22050 Hz gives 220 samples.
             this.frameSize = samplesPerSec / 100 * bitsPerSample / 8 * channels;
             this.frameBuffer = new byte[this.frameSize];
-            this.player = new RbHJMdMgfgohW01kFPT.Mt7Xx7M3spAESrEM7pi { DeviceNumber = devNumber };
-            this.player.Vprtwmyisla(this.queue);
+            this.player = new WaveOut(WaveCallbackInfo.FunctionCallback()) { DeviceNumber = devNumber };
+            this.player.Init(this.queue);
             this.player.Play();
         }
 
@@ -59,20 +59,20 @@ namespace Audio.Playback
             // Null or empty input is ignored, so nothing is queued.
             if (bytes == null || bytes.Length == 0)
                 return;
-            this.queue.d98OMPlggv(bytes, 0, bytes.Length);
+            this.queue.AddSamples(bytes, 0, bytes.Length);
         }
 
         public void Clear()
         {
-            this.queue.L5pOYbYsVq();
+            this.queue.ClearBuffer();
         }
 
         public void Dispose()
         {
             // The player is stopped before the queue is emptied and the player released.
             this.player.Stop();
-            this.queue.L5pOYbYsVq();
-            ((IDisposable)this.player).Dispose();
+            this.queue.ClearBuffer();
+            this.player.Dispose();
         }
     }
 }
