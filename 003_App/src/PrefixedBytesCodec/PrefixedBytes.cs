@@ -8,7 +8,7 @@ namespace PrefixedBytesCodec
     /// Payload read up to and written with a closing byte of 247; the marker is not kept in the
     /// content.
     /// </summary>
-    internal class PrefixedBytes : KtDTElxijqdro3uqiP7.FieldRecord
+    internal class PrefixedBytes : Midi.Base.FieldRecord
     {
         static PrefixedBytes()
         {
@@ -49,7 +49,7 @@ namespace PrefixedBytesCodec
                 AppendFormatted(stringBuilder, LookupString(2828), value);
             }
             // The count shown is the payload length without the closing marker.
-            return (string)FormatString(LookupString(10706), p4GRQlqD2p(), array.Length, stringBuilder.ToString());
+            return (string)FormatString(LookupString(10706), GetAbsoluteTime(), array.Length, stringBuilder.ToString());
         }
 
         public override void WriteTo(ref long e, BinaryWriter o)

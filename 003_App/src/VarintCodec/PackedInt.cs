@@ -7,7 +7,7 @@ namespace VarintCodec
     /// Holds a value written as two 7-bit bytes, low seven bits first; the printed offset form
     /// subtracts 8192, so 8192 reads as zero.
     /// </summary>
-    internal class PackedInt : KtDTElxijqdro3uqiP7.FieldRecord
+    internal class PackedInt : Midi.Base.FieldRecord
     {
         private int currentValue;
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 using Archive.Lookup;
-using KtDTElxijqdro3uqiP7;
+using Midi.Base;
 
 namespace Versioning
 {
@@ -82,9 +82,9 @@ namespace Versioning
         {
             get
             {
-                // When vpOzDswTGh() returns 16 or 10, the name comes from the percussion table
+                // When GetChannel() returns 16 or 10, the name comes from the percussion table
                 // instead of the pitch table.
-                if (this.vpOzDswTGh() == 16 || this.vpOzDswTGh() == 10)
+                if (this.GetChannel() == 16 || this.GetChannel() == 10)
                 {
                     return GetPercussionName(this.major);
                 }

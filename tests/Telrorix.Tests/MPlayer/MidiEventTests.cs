@@ -42,9 +42,9 @@ namespace Telrorix.Tests.MPlayer
             end.AbsoluteTime = 10;
             tempo.AbsoluteTime = 10;
             text.AbsoluteTime = 5;
-            List<KtDTElxijqdro3uqiP7.FieldRecord> events = new List<KtDTElxijqdro3uqiP7.FieldRecord> { end, tempo, text };
+            List<Midi.Base.FieldRecord> events = new List<Midi.Base.FieldRecord> { end, tempo, text };
             events.Sort(new KeyComparer());
-            Assert.Equal(new KtDTElxijqdro3uqiP7.FieldRecord[] { text, tempo, end }, events);
+            Assert.Equal(new Midi.Base.FieldRecord[] { text, tempo, end }, events);
         }
     }
 }

@@ -2,11 +2,11 @@ using System; using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 namespace App.Sorting {
-    internal partial class KeyComparer : IComparer<KtDTElxijqdro3uqiP7.FieldRecord> {
-        private const Bjvis6x8KMTaqsYYP7G.ElementKind TrailingKind = (Bjvis6x8KMTaqsYYP7G.ElementKind)47;
+    internal partial class KeyComparer : IComparer<Midi.Base.FieldRecord> {
+        private const NAudio.Midi.MetaEventType TrailingKind = NAudio.Midi.MetaEventType.EndTrack;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public int Compare(KtDTElxijqdro3uqiP7.FieldRecord e, KtDTElxijqdro3uqiP7.FieldRecord o) {
+        public int Compare(Midi.Base.FieldRecord e, Midi.Base.FieldRecord o) {
             long leftKey = GetKey(e);
             long rightKey = GetKey(o);
             // Equal keys are broken by element type: a BinaryElement of TrailingKind gets
@@ -43,11 +43,11 @@ namespace App.Sorting {
         internal static long GetKey(object e) {
             // Throws InvalidCastException if e is not a FieldRecord, and NullReferenceException on
             // null.
-            return ((KtDTElxijqdro3uqiP7.FieldRecord)e).p4GRQlqD2p();
+            return ((Midi.Base.FieldRecord)e).GetAbsoluteTime();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Bjvis6x8KMTaqsYYP7G.ElementKind GetTokenKind(object e) {
+        internal static NAudio.Midi.MetaEventType GetTokenKind(object e) {
             return ((global::Serialization.Elements.BinaryElement)e).Kind;
         }
 

@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace KtDTElxijqdro3uqiP7
+namespace Midi.Base
 {
     /// <summary>
     /// The base of the MIDI events: absolute time, channel and command code, the variable-length
@@ -71,57 +71,15 @@ namespace KtDTElxijqdro3uqiP7
         }
 
         /// <summary>The absolute time.</summary>
-        public long p4GRQlqD2p()
+        public long GetAbsoluteTime()
         {
             return AbsoluteTime;
         }
 
         /// <summary>The channel, 1 to 16.</summary>
-        public int vpOzDswTGh()
+        public int GetChannel()
         {
             return Channel;
         }
-    }
-}
-
-namespace Bjvis6x8KMTaqsYYP7G
-{
-    /// <summary>The kind byte of a meta event.</summary>
-    internal enum ElementKind : byte
-    {
-        TrackSequenceNumber = 0,
-        TextEvent = 1,
-        EndTrack = 47,
-        SetTempo = 81,
-        SmpteOffset = 84,
-        TimeSignature = 88,
-        KeySignature = 89,
-        SequencerSpecific = 127
-    }
-}
-
-namespace HUO8mCxN9rxKv3e58P0
-{
-    /// <summary>A MIDI controller number, 0 to 127.</summary>
-    internal enum Opcode : byte
-    {
-        BankSelect = 0,
-        Modulation = 1,
-        MainVolume = 7,
-        Pan = 10,
-        Sustain = 64
-    }
-}
-
-namespace Encodings
-{
-    /// <summary>
-    /// The text encodings: one byte a character, as MIDI texts and RIFF chunk ids are written.
-    /// </summary>
-    internal static class Encodings
-    {
-        public static readonly object V8QcQZAwLv = NAudio.Utils.ByteEncoding.Instance;
-        public static readonly object TextEncoding = NAudio.Utils.ByteEncoding.Instance;
-        public static readonly object Default = NAudio.Utils.ByteEncoding.Instance;
     }
 }

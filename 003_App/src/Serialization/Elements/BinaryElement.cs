@@ -7,13 +7,13 @@ namespace Serialization.Elements
     /// <summary>
     /// One meta record: a kind byte, a length, then a body whose form depends on the kind.
     /// </summary>
-    internal class BinaryElement : KtDTElxijqdro3uqiP7.FieldRecord
+    internal class BinaryElement : Midi.Base.FieldRecord
     {
-        private Bjvis6x8KMTaqsYYP7G.ElementKind kind;
+        private NAudio.Midi.MetaEventType kind;
         internal int Size;
         private object data;
 
-        public Bjvis6x8KMTaqsYYP7G.ElementKind Kind
+        public NAudio.Midi.MetaEventType Kind
         {
             get
             {
@@ -31,14 +31,14 @@ namespace Serialization.Elements
           BinaryReader br
         )
         {
-            Bjvis6x8KMTaqsYYP7G.ElementKind result;
+            NAudio.Midi.MetaEventType result;
             int num;
             BinaryElement element;
             byte b;
 
             // The kind byte comes before the length, and Serialize writes them in that same order.
-            result = (Bjvis6x8KMTaqsYYP7G.ElementKind)br.ReadByte();
-            num = KtDTElxijqdro3uqiP7.FieldRecord.ReadLength(br);
+            result = (NAudio.Midi.MetaEventType)br.ReadByte();
+            num = Midi.Base.FieldRecord.ReadLength(br);
             element = new BinaryElement();
             b = (byte)result;
 
@@ -128,7 +128,7 @@ namespace Serialization.Elements
         {
             base.Serialize(ref numberBytesToWrite, bw);
             bw.Write((byte)this.kind);
-            KtDTElxijqdro3uqiP7.FieldRecord.WriteLength(bw, this.Size);
+            Midi.Base.FieldRecord.WriteLength(bw, this.Size);
             // Dedicated records write their own body after this; only raw records write stored
             // bytes here.
             if (this.data != null)

@@ -3,9 +3,9 @@ using System.IO;
 
 namespace Serialization.Packed
 {
-    internal class PackedValue : KtDTElxijqdro3uqiP7.FieldRecord
+    internal class PackedValue : Midi.Base.FieldRecord
     {
-        private HUO8mCxN9rxKv3e58P0.Opcode code;
+        private NAudio.Midi.MidiController code;
         private byte level;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -44,7 +44,7 @@ namespace Serialization.Packed
             bw.Write(this.level);
         }
 
-        public HUO8mCxN9rxKv3e58P0.Opcode Code
+        public NAudio.Midi.MidiController Code
         {
             get
             {

@@ -7,7 +7,6 @@ using App.Serialization.Formatters;
 using App.Serialization.Pairs;
 using ArchiveTypes;
 using App.Records;
-using Encodings;
 using App.Bootstrap;
 using App.Serialization.PairFormatters;
 using App.Serialization.Core;
@@ -24,7 +23,7 @@ namespace App.Serialization.Formatters
 			// The name field is a fixed 20 bytes. Decoding uses s.Length, so a stream ending early
 			// yields a shorter name rather than an exception here.
 			byte[] s = (byte[])ReadBytes9(e, 20);
-			o.Name = (string)DecodeText(Encodings.Encodings.Default, s, 0, s.Length);
+			o.Name = (string)DecodeText(NAudio.Utils.ByteEncoding.Instance, s, 0, s.Length);
 			// The field order must match the stream layout exactly: 20 + 5×4 + 1 + 1 + 2 + 2 = 46
 			// bytes, the value Length reports. Reads past the end throw EndOfStreamException.
 			o.Flags = ReadUIntValue(e);

@@ -41,7 +41,7 @@ namespace Midi.Events.Text {
         /// </summary>
         public TextEvent(BinaryReader br, int length)
         {
-            this.text = ((System.Text.Encoding)Encodings.Encodings.V8QcQZAwLv).GetString(br.ReadBytes(length));
+            this.text = NAudio.Utils.ByteEncoding.Instance.GetString(br.ReadBytes(length));
         }
 
         
@@ -54,7 +54,7 @@ namespace Midi.Events.Text {
             // The header goes first, then the encoded text with no terminator or length prefix of
             // its own.
             base.Serialize(ref trackLength, trackBW);
-            System.Text.Encoding encoding = (System.Text.Encoding)Encodings.Encodings.V8QcQZAwLv;
+            System.Text.Encoding encoding = NAudio.Utils.ByteEncoding.Instance;
             // A null text throws here; Text's setter already throws on null because it reads
             // Length.
             byte[] data = encoding.GetBytes((string)this.text);

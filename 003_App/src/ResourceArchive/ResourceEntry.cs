@@ -38,7 +38,7 @@ namespace ResourceArchive
             {
                 throw new InvalidDataException("binary with size is too small ( < 4)");
             }
-            return ((Encoding)Encodings.Encodings.TextEncoding).GetString(e, 0, e.Length);
+            return NAudio.Utils.ByteEncoding.Instance.GetString(e, 0, e.Length);
         }
         private void Read()
         {
@@ -91,7 +91,7 @@ namespace ResourceArchive
             {
                 return null;
             }
-            return ((Encoding)Encodings.Encodings.TextEncoding).GetString(e, 0, e.Length);
+            return NAudio.Utils.ByteEncoding.Instance.GetString(e, 0, e.Length);
         }
         public T ReadRecord<T>(RecordCodec<T> templateDecoder)
         {
