@@ -46,7 +46,7 @@ namespace AudioChannelModel
         public AudioChannelInfo(Guid guid, bool back, float level, float[] volume)
         {
             ReportFailure();
-            gZ2CdjCwmgWUkNMbghr(this);
+            InitializeInstance(this);
 
             // volume must not be null. Reading its Length throws before any field is set.
             channelCount = volume.Length;

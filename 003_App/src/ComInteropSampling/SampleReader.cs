@@ -21,7 +21,7 @@ namespace ComInteropSampling
             {
                 // A failing HRESULT becomes an exception here, so a count is returned only on
                 // success.
-                ThrowIfFailed(((uxs8o7soPywudMibEH6.IComBufferAccess)bufferAccess).VMjtw37DqJa(out var value));
+                ThrowIfFailed(((IComBufferAccess)bufferAccess).GetMeteringChannelCount(out var value));
                 return value;
             }
         }
@@ -44,7 +44,7 @@ namespace ComInteropSampling
 
                 try
                 {
-                    ThrowIfFailed(((uxs8o7soPywudMibEH6.IComBufferAccess)bufferAccess).zeJtwyGc76h(temp.Length, handle.AddrOfPinnedObject()));
+                    ThrowIfFailed(((IComBufferAccess)bufferAccess).GetChannelsPeakValues(temp.Length, handle.AddrOfPinnedObject()));
                 }
                 finally
                 {
@@ -58,10 +58,10 @@ namespace ComInteropSampling
         #endregion
 
         #region COnstructor
-        internal SampleReader(uxs8o7soPywudMibEH6.IComBufferAccess bufferAccessFunctions)
+        internal SampleReader(IComBufferAccess bufferAccessFunctions)
         {
             ReportFailure();
-            HPsj7PC5Ei38rI6tUyg(this);
+            InitializeInstance(this);
 
             bufferAccess = bufferAccessFunctions;
         }

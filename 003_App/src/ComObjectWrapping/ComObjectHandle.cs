@@ -13,12 +13,12 @@ namespace ComObjectWrapping
         #endregion
 
         #region Constructor, Destructor
-        internal ComObjectHandle(lji7gEs96OS5F5ZHkpo.IComSession sessionFunctions)
+        internal ComObjectHandle(IComSession sessionFunctions)
         {
             ReportError();
-            mSRPOBCUs5JO8EDDeOF(this);
+            InitializeInstance(this);
 
-            // After Dispose, the session field is null, so GetInfo and SetProperty throw
+            // After Dispose, the session field is null, so GetBuffer and ReleaseBuffer throw
             // NullReferenceException.
             session = sessionFunctions;
         }
@@ -30,18 +30,18 @@ namespace ComObjectWrapping
         #endregion
 
         #region Handle Methods
-        public IntPtr GetInfo(int device)
+        public IntPtr GetBuffer(int frames)
         {
             // The pointer is returned as it is; this class never frees it.
-            ThrowOnFailure(((lji7gEs96OS5F5ZHkpo.IComSession)session).VHEzs8Ik1Z(device, out IntPtr info));
-            return info;
+            ThrowOnFailure(((IComSession)session).GetBuffer(frames, out IntPtr buffer));
+            return buffer;
         }
 
-        public void SetProperty(int device, MZ1RVhRC61GvsTk4HBd.HandleKind info)
+        public void ReleaseBuffer(int frames, NAudio.CoreAudioApi.AudioClientBufferFlags flags)
         {
-            // The HRESULT from GetProperty is checked, so a failed set throws instead of being
+            // The HRESULT from CallReleaseBuffer is checked, so a failed release throws instead of being
             // ignored.
-            ThrowOnFailure(GetProperty(session, device, info));
+            ThrowOnFailure(CallReleaseBuffer(session, frames, flags));
         }
         #endregion
 
@@ -73,9 +73,9 @@ namespace ComObjectWrapping
             Marshal.ThrowExceptionForHR(hresult);
         }
 
-        internal static int GetProperty(object target, int device, MZ1RVhRC61GvsTk4HBd.HandleKind info)
+        internal static int CallReleaseBuffer(object target, int frames, NAudio.CoreAudioApi.AudioClientBufferFlags flags)
         {
-            return ((lji7gEs96OS5F5ZHkpo.IComSession)target).J9ZzJpY8uk(device, info);
+            return ((IComSession)target).ReleaseBuffer(frames, flags);
         }
 
         internal static int ReleaseComObject(object target)

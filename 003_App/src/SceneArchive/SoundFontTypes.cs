@@ -23,42 +23,42 @@ namespace App.Serialization.Core
     }
 }
 
-namespace yJkvmxvoZP6BWpNwTSj
+namespace App.Zones
 {
     /// <summary>A zone: its first generator and modulator, and those it ends up holding.</summary>
     internal class VersionInfo
     {
         internal ushort generatorIndex;
         internal ushort modulatorIndex;
-        public App.Serialization2.BindingInfo[] Generators;
+        public App.Generators.BindingInfo[] Generators;
         public TreeNode[] Modulators;
     }
 }
 
-namespace aI9SiaKahXptMmomTyX
+namespace App.Instruments
 {
     /// <summary>An instrument: its name, first zone (kind), last zone (index) and its zones.</summary>
     internal class ResourceNode
     {
-        private yJkvmxvoZP6BWpNwTSj.VersionInfo[] children;
+        private App.Zones.VersionInfo[] children;
         internal ushort kind;
         internal ushort index;
 
         public string Name { get; set; }
 
-        public void SetChildren(yJkvmxvoZP6BWpNwTSj.VersionInfo[] zones)
+        public void SetChildren(App.Zones.VersionInfo[] zones)
         {
             children = zones;
         }
 
-        public yJkvmxvoZP6BWpNwTSj.VersionInfo[] GetChildren()
+        public App.Zones.VersionInfo[] GetChildren()
         {
             return children;
         }
     }
 }
 
-namespace App.Serialization2
+namespace App.Generators
 {
     /// <summary>A generator: its kind and 16-bit amount, and the sample or instrument it names.</summary>
     internal class BindingInfo
@@ -93,7 +93,7 @@ namespace App.Serialization2
             Link(SampleKind, samples);
         }
 
-        public void Load(aI9SiaKahXptMmomTyX.ResourceNode[] instruments)
+        public void Load(App.Instruments.ResourceNode[] instruments)
         {
             Link(InstrumentKind, instruments);
         }
@@ -110,38 +110,33 @@ namespace App.Serialization2
         }
 
         /// <summary>The generators, the closing record left out.</summary>
-        public BindingInfo[] YI277t5YQ0()
+        public BindingInfo[] GetGenerators()
         {
             return items.GetRange(0, Math.Max(0, items.Count - 1)).ToArray();
         }
     }
 }
 
-// ArchiveRecord names this namespace; nothing of it is called.
-namespace cupXaAKl2favBbDKjf7
-{
-}
-
-namespace aC0FAFKryoGlBgRVgNU
+namespace App.Zones
 {
     /// <summary>The zone records (4 bytes each), then each zone's generators and modulators.</summary>
-    internal class AtlasLoader : RecordCodec<yJkvmxvoZP6BWpNwTSj.VersionInfo>
+    internal class AtlasLoader : RecordCodec<App.Zones.VersionInfo>
     {
         public override int Length => 4;
 
-        public override yJkvmxvoZP6BWpNwTSj.VersionInfo Read(BinaryReader reader)
+        public override App.Zones.VersionInfo Read(BinaryReader reader)
         {
-            yJkvmxvoZP6BWpNwTSj.VersionInfo zone = new yJkvmxvoZP6BWpNwTSj.VersionInfo { generatorIndex = reader.ReadUInt16(), modulatorIndex = reader.ReadUInt16() };
+            App.Zones.VersionInfo zone = new App.Zones.VersionInfo { generatorIndex = reader.ReadUInt16(), modulatorIndex = reader.ReadUInt16() };
             items.Add(zone);
             return zone;
         }
 
-        public override void Write(BinaryWriter writer, yJkvmxvoZP6BWpNwTSj.VersionInfo item)
+        public override void Write(BinaryWriter writer, App.Zones.VersionInfo item)
         {
         }
 
         /// <summary>Each zone takes the modulators and generators from its own up to the next zone's.</summary>
-        public void Load(TreeNode[] modulators, App.Serialization2.BindingInfo[] generators)
+        public void Load(TreeNode[] modulators, App.Generators.BindingInfo[] generators)
         {
             for (int i = 0; i + 1 < items.Count; i++)
             {
@@ -159,7 +154,7 @@ namespace aC0FAFKryoGlBgRVgNU
         }
 
         /// <summary>The zones, the closing record left out.</summary>
-        public yJkvmxvoZP6BWpNwTSj.VersionInfo[] XE1olkbJE7()
+        public App.Zones.VersionInfo[] GetZones()
         {
             return items.GetRange(0, Math.Max(0, items.Count - 1)).ToArray();
         }
@@ -175,7 +170,7 @@ namespace App.Segments
         public ushort Number;
         public ushort Bank;
         internal ushort zoneIndex;
-        public yJkvmxvoZP6BWpNwTSj.VersionInfo[] Zones;
+        public App.Zones.VersionInfo[] Zones;
 
         public override string ToString() => Bank + "-" + Number + " " + Name;
     }
@@ -201,12 +196,12 @@ namespace App.Segments
         }
 
         /// <summary>Each preset takes the zones from its own index up to the next preset's.</summary>
-        public void BuildRanges(yJkvmxvoZP6BWpNwTSj.VersionInfo[] zones)
+        public void BuildRanges(App.Zones.VersionInfo[] zones)
         {
             for (int i = 0; i + 1 < items.Count; i++)
             {
                 int end = Math.Min(items[i + 1].zoneIndex, zones.Length);
-                items[i].Zones = new yJkvmxvoZP6BWpNwTSj.VersionInfo[Math.Max(0, end - items[i].zoneIndex)];
+                items[i].Zones = new App.Zones.VersionInfo[Math.Max(0, end - items[i].zoneIndex)];
                 Array.Copy(zones, items[i].zoneIndex, items[i].Zones, 0, items[i].Zones.Length);
             }
         }
@@ -219,7 +214,7 @@ namespace App.Segments
     }
 }
 
-namespace Ykn3Glv9cvCYKoWakPH
+namespace App.Hashing
 {
     internal static class HashUtil
     {
@@ -247,28 +242,5 @@ namespace App.Packing
         {
             Raw = raw;
         }
-    }
-}
-
-namespace Kc2sScK6mYFnNcjXO39
-{
-    /// <summary>The generator a modulator acts on.</summary>
-    internal enum NodeKind : ushort
-    {
-        StartAddressOffset = 0,
-        InitialFilterCutoffFrequency = 8,
-        Pan = 17,
-        InitialAttenuation = 48,
-        FineTune = 52
-    }
-}
-
-namespace kBy6pgK8vsZfOodhPNr
-{
-    /// <summary>The transform of a modulator's output.</summary>
-    internal enum NodePayload : ushort
-    {
-        Linear = 0,
-        Absolute = 2
     }
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Diagnostics;
 using System.Text;
 using Archive.Lookup;
-using Gb8tHsv8Ut0X56ClSDE;
 using Reporting;
 
 namespace Serialization
@@ -80,8 +79,8 @@ namespace Serialization
 
         private void ReadHeader(BinaryReader reader)
         {
-            this.archiveName = ValueWrapper.yQUGmTtAaP(reader);
-            this.archiveInfo = ValueWrapper.yQUGmTtAaP(reader);
+            this.archiveName = ValueWrapper.Read(reader);
+            this.archiveInfo = ValueWrapper.Read(reader);
             this.recordCount = reader.ReadInt32();
         }
 
@@ -118,7 +117,7 @@ namespace Serialization
 
         private void ReadTrailer(BinaryReader reader)
         {
-            this.trailerName = ValueWrapper.yQUGmTtAaP(reader);
+            this.trailerName = ValueWrapper.Read(reader);
             // The label is a fixed 34-char UTF-16 field (68 bytes), cut at the first NUL; an
             // unterminated label keeps all 34 chars.
             char[] array = reader.ReadChars(34);
@@ -135,7 +134,7 @@ namespace Serialization
 
         private void ReadFirstSection(BinaryReader reader)
         {
-            this.firstSectionName = ValueWrapper.yQUGmTtAaP(reader);
+            this.firstSectionName = ValueWrapper.Read(reader);
             this.firstSectionCount = reader.ReadInt32();
 
             // Entries are 20 bytes each and skipped; a count of 3 skips 60 bytes.
@@ -147,7 +146,7 @@ namespace Serialization
 
         void ReadSecondSection(BinaryReader reader)
         {
-            this.secondSectionName = ValueWrapper.yQUGmTtAaP(reader);
+            this.secondSectionName = ValueWrapper.Read(reader);
             this.secondSectionCount = reader.ReadInt32();
 
             // Entries are 24 bytes each, so a count of 2 skips 48 bytes.
@@ -159,10 +158,10 @@ namespace Serialization
 
         void ReadThirdSection(BinaryReader reader)
         {
-            this.thirdSectionName = ValueWrapper.yQUGmTtAaP(reader);
+            this.thirdSectionName = ValueWrapper.Read(reader);
             // The third section carries a count and entries only when its name reports a value
             // above zero; otherwise the stream ends after the name.
-            bool hasContent = ((ValueWrapper)this.thirdSectionName).U0lGIJ5S7D() > 0;
+            bool hasContent = ((ValueWrapper)this.thirdSectionName).GetLength() > 0;
             if (!hasContent)
             {
                 return;

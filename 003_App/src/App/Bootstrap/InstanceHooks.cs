@@ -36,7 +36,7 @@ namespace AudioChannelModel
 {
     partial class AudioChannelInfo
     {
-        static void gZ2CdjCwmgWUkNMbghr(object instance) { }
+        static void InitializeInstance(object instance) { }
     }
 }
 
@@ -44,7 +44,7 @@ namespace ComInteropSampling
 {
     partial class SampleReader
     {
-        static void HPsj7PC5Ei38rI6tUyg(object instance) { }
+        static void InitializeInstance(object instance) { }
     }
 }
 
@@ -52,7 +52,7 @@ namespace SceneArchive
 {
     partial class ArchiveRecord
     {
-        static void R6F9JHbgbrUDfcCLeFn(object instance) { }
+        static void InitializeInstance(object instance) { }
     }
 }
 
@@ -132,7 +132,7 @@ namespace ComObjectWrapping
 {
     partial class ComObjectHandle
     {
-        static void mSRPOBCUs5JO8EDDeOF(object instance) { }
+        static void InitializeInstance(object instance) { }
     }
 }
 

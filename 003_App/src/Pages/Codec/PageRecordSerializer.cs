@@ -2,8 +2,8 @@ using System;
 using System.IO;
 using System.Text;
 using App.Serialization.Core;
-using aI9SiaKahXptMmomTyX;
-using yJkvmxvoZP6BWpNwTSj;
+using App.Instruments;
+using App.Zones;
 namespace Pages.Codec
 {
     /// <summary>

@@ -1,8 +1,7 @@
 using System.IO;
 using App.Packing;
 using App.Serialization.Core;
-using Kc2sScK6mYFnNcjXO39;
-using kBy6pgK8vsZfOodhPNr;
+using NAudio.SoundFont;
 using Trees.Model;
 namespace Trees.Codec
 {
@@ -17,12 +16,12 @@ namespace Trees.Codec
             TreeNode node = new TreeNode();
             node.Owner = new PackedHeader(reader.ReadUInt16());
 
-            node.Kind = (NodeKind)reader.ReadUInt16();
+            node.Kind = (GeneratorEnum)reader.ReadUInt16();
             // Level is the only field read as signed, so it can hold negative values.
             node.Level = reader.ReadInt16();
 
             node.Target = new PackedHeader(reader.ReadUInt16());
-            node.Payload = (NodePayload)reader.ReadUInt16();
+            node.Payload = (TransformEnum)reader.ReadUInt16();
             // Every node read is kept in order so that Nodes returns them in file order.
             items.Add(node);
             return node;

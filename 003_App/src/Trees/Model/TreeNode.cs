@@ -1,7 +1,6 @@
 using App.Packing;
 using Archive.Lookup;
-using Kc2sScK6mYFnNcjXO39;
-using kBy6pgK8vsZfOodhPNr;
+using NAudio.SoundFont;
 namespace Trees.Model
 {
     /// <summary>
@@ -10,16 +9,16 @@ namespace Trees.Model
     class TreeNode
     {
         PackedHeader owner;
-        NodeKind kind;
+        GeneratorEnum kind;
         short level;
         PackedHeader target;
-        NodePayload payload;
+        TransformEnum payload;
 public PackedHeader Owner
         {
             get { return owner; }
             set { owner = value; }
         }
-public NodeKind Kind
+public GeneratorEnum Kind
         {
             get { return kind; }
             set { kind = value; }
@@ -34,7 +33,7 @@ public PackedHeader Target
             get { return target; }
             set { target = value; }
         }
-public NodePayload Payload
+public TransformEnum Payload
         {
             get { return payload; }
             set { payload = value; }

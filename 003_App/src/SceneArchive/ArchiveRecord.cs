@@ -9,17 +9,15 @@ using App.Records;
 using App.Segments;
 using App.Serialization.Core;
 using App.Serialization.Formatters;
-using App.Serialization2;
+using App.Generators;
 using Archive.Lookup;
 using Pages.Codec;
 using ResourceArchive;
 using Trees.Codec;
 using Trees.Model;
-using aC0FAFKryoGlBgRVgNU;
-using aI9SiaKahXptMmomTyX;
-using cupXaAKl2favBbDKjf7;
-using Ykn3Glv9cvCYKoWakPH;
-using yJkvmxvoZP6BWpNwTSj;
+using App.Instruments;
+using App.Hashing;
+using App.Zones;
 
 namespace SceneArchive
 {
@@ -57,9 +55,9 @@ namespace SceneArchive
             secondaryTree = new TreeNodeSerializer();
             secondaryClips = new ClipList();
             headers = new RecordFormatter();
-            // R6F9JHbgbrUDfcCLeFn runs only after all nine section holders exist, so it sees none
+            // InitializeInstance runs only after all nine section holders exist, so it sees none
             // of them as null.
-            R6F9JHbgbrUDfcCLeFn(this);
+            InitializeInstance(this);
 
             // The archive's header tag must match the expected text exactly; any other tag throws
             // before any section is read, so an archive of another kind never gets partly loaded.
@@ -256,7 +254,7 @@ namespace SceneArchive
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ReadClips(object clipList)
         {
-            return ((ClipList)clipList).YI277t5YQ0();
+            return ((ClipList)clipList).GetGenerators();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -268,7 +266,7 @@ namespace SceneArchive
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object ReadAtlas(object atlasLoader)
         {
-            return ((AtlasLoader)atlasLoader).XE1olkbJE7();
+            return ((AtlasLoader)atlasLoader).GetZones();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

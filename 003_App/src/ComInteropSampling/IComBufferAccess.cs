@@ -1,14 +1,14 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace uxs8o7soPywudMibEH6
+namespace ComInteropSampling
 {
     /// <summary>IAudioMeterInformation's channel count and peak values.</summary>
     [ComImport, Guid("C02216F6-8C67-4B5B-9D00-D008E73E0064"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     internal interface IComBufferAccess
     {
         int GetPeakValue(out float peak);
-        int VMjtw37DqJa(out int count);
-        int zeJtwyGc76h(int count, IntPtr values);
+        int GetMeteringChannelCount(out int count);
+        int GetChannelsPeakValues(int count, IntPtr values);
     }
 }

@@ -1,6 +1,6 @@
 using System.IO;
 
-namespace Gb8tHsv8Ut0X56ClSDE
+namespace Serialization
 {
     /// <summary>
     /// The small block header before each part of the map file: a 32-bit length and that many
@@ -15,13 +15,13 @@ namespace Gb8tHsv8Ut0X56ClSDE
             this.data = data;
         }
 
-        internal static ValueWrapper yQUGmTtAaP(BinaryReader reader)
+        internal static ValueWrapper Read(BinaryReader reader)
         {
             return new ValueWrapper(reader.ReadBytes(reader.ReadInt32()));
         }
 
         /// <summary>The length of the block.</summary>
-        internal int U0lGIJ5S7D()
+        internal int GetLength()
         {
             return data.Length;
         }
