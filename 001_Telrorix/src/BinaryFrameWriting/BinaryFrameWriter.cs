@@ -13,9 +13,9 @@ namespace BinaryFrameWriting
     {
         int index;
         int length;
-        object header;
-        object buffer;
-        object output;
+        List<int> header;
+        byte[] buffer;
+        Stream output;
 
         /// <summary>
         /// Creates the file at path; every write goes to it in order.
@@ -37,7 +37,7 @@ namespace BinaryFrameWriting
 
         public void WriteBytes(byte[] data)
         {
-            ((Stream)output).Write(data, 0, data.Length);
+            output.Write(data, 0, data.Length);
             length += data.Length;
         }
 
@@ -47,7 +47,7 @@ namespace BinaryFrameWriting
         /// </summary>
         public void WriteSizeField()
         {
-            ((List<int>)header).Add(length);
+            header.Add(length);
             WriteBytes(new byte[4]);
         }
 
@@ -56,20 +56,20 @@ namespace BinaryFrameWriting
         /// </summary>
         public void Finish()
         {
-            Stream stream = (Stream)output;
+            Stream stream = output;
             if (stream == null)
             {
                 return;
             }
-            foreach (int position in (List<int>)header)
+            foreach (int position in header)
             {
                 index = length - position - 4;
-                ((byte[])buffer)[0] = (byte)index;
-                ((byte[])buffer)[1] = (byte)(index >> 8);
-                ((byte[])buffer)[2] = (byte)(index >> 16);
-                ((byte[])buffer)[3] = (byte)(index >> 24);
+                buffer[0] = (byte)index;
+                buffer[1] = (byte)(index >> 8);
+                buffer[2] = (byte)(index >> 16);
+                buffer[3] = (byte)(index >> 24);
                 stream.Position = position;
-                stream.Write((byte[])buffer, 0, 4);
+                stream.Write(buffer, 0, 4);
             }
             stream.Dispose();
             output = null;

@@ -12,7 +12,7 @@ namespace DesktopCapture
 	{
 		private object context;
 
-		private object regionCapturer;
+		private ScreenRegionCapturer regionCapturer;
 
 		private object runningToken;
 
@@ -47,7 +47,7 @@ namespace DesktopCapture
 		/// </summary>
 		public bool IsCapturing => runningToken != null;
 
-		public Size VideoSize => ((ScreenRegionCapturer)regionCapturer).VideoSize;
+		public Size VideoSize => regionCapturer.VideoSize;
 
 		public DesktopVideoCapturer(int screenIndex, bool showCursor)
 		{
@@ -160,7 +160,7 @@ namespace DesktopCapture
 			{
 				captureEngine.Dispose();
 			}
-			((ScreenRegionCapturer)regionCapturer).Dispose();
+			regionCapturer.Dispose();
 		}
 	}
 }

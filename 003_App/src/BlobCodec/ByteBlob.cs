@@ -8,7 +8,7 @@ namespace BlobCodec
     /// </summary>
     internal class ByteBlob : Serialization.Elements.BinaryElement
     {
-        private object data;
+        private byte[] data;
 
         static ByteBlob()
         {
@@ -19,7 +19,7 @@ namespace BlobCodec
         {
             get
             {
-                return (byte[])data;
+                return data;
             }
             set
             {
@@ -28,7 +28,7 @@ namespace BlobCodec
                 data = value;
                 // Size is set from the array at assignment time; changing elements in place keeps
                 // it valid, but only a new assignment can change it.
-                Size = ((byte[])data).Length;
+                Size = data.Length;
             }
         }
 

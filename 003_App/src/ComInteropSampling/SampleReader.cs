@@ -8,7 +8,7 @@ namespace ComInteropSampling
     internal partial class SampleReader
     {
         #region Variables
-        readonly object bufferAccess;
+        readonly IComBufferAccess bufferAccess;
         #endregion
 
         #region Properties
@@ -21,7 +21,7 @@ namespace ComInteropSampling
             {
                 // A failing HRESULT becomes an exception here, so a count is returned only on
                 // success.
-                ThrowIfFailed(((IComBufferAccess)bufferAccess).GetMeteringChannelCount(out var value));
+                ThrowIfFailed(bufferAccess.GetMeteringChannelCount(out var value));
                 return value;
             }
         }
@@ -44,7 +44,7 @@ namespace ComInteropSampling
 
                 try
                 {
-                    ThrowIfFailed(((IComBufferAccess)bufferAccess).GetChannelsPeakValues(temp.Length, handle.AddrOfPinnedObject()));
+                    ThrowIfFailed(bufferAccess.GetChannelsPeakValues(temp.Length, handle.AddrOfPinnedObject()));
                 }
                 finally
                 {

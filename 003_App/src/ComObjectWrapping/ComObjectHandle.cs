@@ -9,7 +9,7 @@ namespace ComObjectWrapping
     internal partial class ComObjectHandle : IDisposable
     {
         #region Variables
-        private object session;
+        private IComSession session;
         #endregion
 
         #region Constructor, Destructor
@@ -33,7 +33,7 @@ namespace ComObjectWrapping
         public IntPtr GetBuffer(int frames)
         {
             // The pointer is returned as it is; this class never frees it.
-            ThrowOnFailure(((IComSession)session).GetBuffer(frames, out IntPtr buffer));
+            ThrowOnFailure(session.GetBuffer(frames, out IntPtr buffer));
             return buffer;
         }
 

@@ -11,7 +11,7 @@ namespace ResourceArchive
         private object m_mainFolder;
         private uint m_mainFolderSize;
         private long m_mainFolderOffset;
-        private object m_reader;
+        private BinaryReader m_reader;
         /// <summary>
         /// Expects a BinaryReader positioned at a block header; reads the 4-byte tag and 4-byte
         /// size, leaving the stream at the block's first data byte.
@@ -33,7 +33,7 @@ namespace ResourceArchive
         public string ReadTag()
         {
             // Consumes exactly four bytes; fewer means the stream ended inside a tag.
-            byte[] e = ((BinaryReader)m_reader).ReadBytes(4);
+            byte[] e = m_reader.ReadBytes(4);
             if (e.Length != 4)
             {
                 throw new InvalidDataException("binary with size is too small ( < 4)");
@@ -43,14 +43,14 @@ namespace ResourceArchive
         private void Read()
         {
             m_mainFolder = ReadTag();
-            m_mainFolderSize = ((BinaryReader)m_reader).ReadUInt32();
+            m_mainFolderSize = m_reader.ReadUInt32();
             // Records where data begins, so ReadData and ReadRecord can seek back here after the
             // stream has moved on.
-            m_mainFolderOffset = ((BinaryReader)m_reader).BaseStream.Position;
+            m_mainFolderOffset = m_reader.BaseStream.Position;
         }
         public ResourceEntry ReadNext()
         {
-            BinaryReader reader = (BinaryReader)m_reader;
+            BinaryReader reader = m_reader;
             // A child header needs 8 bytes, so this reads another block when at least 8 bytes
             // remain before the end of this block; a header that exactly fills them is read.
             if (reader.BaseStream.Position + 8L <= m_mainFolderOffset + m_mainFolderSize)
@@ -63,7 +63,7 @@ namespace ResourceArchive
         }
         private void CheckBlockBounds()
         {
-            Stream s = ((BinaryReader)m_reader).BaseStream;
+            Stream s = m_reader.BaseStream;
             // Rejects a size that would overflow the int cast in ReadData or run past the stream
             // end, e.g. offset 100, size 50, stream length 120 throws.
             if (m_mainFolderSize > int.MaxValue || m_mainFolderSize > s.Length - m_mainFolderOffset)
@@ -74,8 +74,8 @@ namespace ResourceArchive
         public byte[] ReadData()
         {
             CheckBlockBounds();
-            ((BinaryReader)m_reader).BaseStream.Position = m_mainFolderOffset;
-            byte[] e = ((BinaryReader)m_reader).ReadBytes((int)m_mainFolderSize);
+            m_reader.BaseStream.Position = m_mainFolderOffset;
+            byte[] e = m_reader.ReadBytes((int)m_mainFolderSize);
             // ReadBytes returns fewer bytes at end of stream instead of throwing, so a short read
             // is caught here.
             if (e.Length != m_mainFolderSize)
@@ -95,18 +95,18 @@ namespace ResourceArchive
         }
         public T ReadRecord<T>(RecordCodec<T> templateDecoder)
         {
-            ((BinaryReader)m_reader).BaseStream.Position = m_mainFolderOffset;
+            m_reader.BaseStream.Position = m_mainFolderOffset;
             // The block must hold exactly one record; a size of 0 only passes with a zero-length
             // codec.
             if (!(templateDecoder.Length == (long)(ulong)m_mainFolderSize))
             {
                 throw new InvalidDataException(string.Format("size unmatch : single block size = {0} != coder length = {1}", m_mainFolderSize, templateDecoder.Length));
             }
-            return templateDecoder.Read((BinaryReader)m_reader);
+            return templateDecoder.Read(m_reader);
         }
         public T[] ReadRecords<T>(RecordCodec<T> templateDecoder)
         {
-            ((BinaryReader)m_reader).BaseStream.Position = m_mainFolderOffset;
+            m_reader.BaseStream.Position = m_mainFolderOffset;
             // The size must be a whole multiple of the record length, e.g. 48 bytes with a 12-byte
             // codec gives 4 records; a zero-length codec throws here.
             if ((long)(ulong)m_mainFolderSize % templateDecoder.Length != 0L)
@@ -120,7 +120,7 @@ namespace ResourceArchive
             T[] s = new T[o];
             for (int by = 0; by < o; by++)
             {
-                s[by] = templateDecoder.Read((BinaryReader)m_reader);
+                s[by] = templateDecoder.Read(m_reader);
             }
             return s;
         }

@@ -23,23 +23,23 @@ namespace SceneArchive
 {
     internal partial class ArchiveRecord
     {
-        private object segments;
+        private SegmentSerializer segments;
 
-        private object primaryAtlas;
+        private AtlasLoader primaryAtlas;
 
-        private object primaryTree;
+        private TreeNodeSerializer primaryTree;
 
-        private object primaryClips;
+        private ClipList primaryClips;
 
-        private object pages;
+        private PageRecordSerializer pages;
 
-        private object secondaryAtlas;
+        private AtlasLoader secondaryAtlas;
 
-        private object secondaryTree;
+        private TreeNodeSerializer secondaryTree;
 
-        private object secondaryClips;
+        private ClipList secondaryClips;
 
-        private object headers;
+        private RecordFormatter headers;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal ArchiveRecord(ResourceEntry reader)
@@ -77,39 +77,39 @@ namespace SceneArchive
                 // Each branch accepts either of two names for the same section.
                 if (IsSameText(name, LookupText(19718)) || IsSameText(name, LookupText(19730)))
                 {
-                    entry.ReadRecords((RecordCodec<TreeNode>)primaryTree);
+                    entry.ReadRecords(primaryTree);
                 }
                 else if (IsSameText(name, LookupText(19814)) || IsSameText(name, LookupText(19826)))
                 {
-                    entry.ReadRecords((RecordCodec<TreeNode>)secondaryTree);
+                    entry.ReadRecords(secondaryTree);
                 }
                 else if (IsSameText(name, LookupText(19778)) || IsSameText(name, LookupText(19766)))
                 {
-                    entry.ReadRecords((RecordCodec<ResourceNode>)pages);
+                    entry.ReadRecords(pages);
                 }
                 else if (IsSameText(name, LookupText(19670)) || IsSameText(name, LookupText(19682)))
                 {
-                    entry.ReadRecords((RecordCodec<Segment>)segments);
+                    entry.ReadRecords(segments);
                 }
                 else if (IsSameText(name, LookupText(19838)) || IsSameText(name, LookupText(19850)))
                 {
-                    entry.ReadRecords((RecordCodec<BindingInfo>)secondaryClips);
+                    entry.ReadRecords(secondaryClips);
                 }
                 else if (IsSameText(name, LookupText(19742)) || IsSameText(name, LookupText(19754)))
                 {
-                    entry.ReadRecords((RecordCodec<BindingInfo>)primaryClips);
+                    entry.ReadRecords(primaryClips);
                 }
                 else if (IsSameText(name, LookupText(19802)) || IsSameText(name, LookupText(19790)))
                 {
-                    entry.ReadRecords((RecordCodec<VersionInfo>)secondaryAtlas);
+                    entry.ReadRecords(secondaryAtlas);
                 }
                 else if (IsSameText(name, LookupText(19694)) || IsSameText(name, LookupText(19706)))
                 {
-                    entry.ReadRecords((RecordCodec<VersionInfo>)primaryAtlas);
+                    entry.ReadRecords(primaryAtlas);
                 }
                 else if (IsSameText(name, LookupText(19874)) || IsSameText(name, LookupText(19862)))
                 {
-                    entry.ReadRecords((RecordCodec<RecordHeader>)headers);
+                    entry.ReadRecords(headers);
                 }
                 else
                 {

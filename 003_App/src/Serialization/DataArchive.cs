@@ -12,18 +12,18 @@ namespace Serialization
         int recordCount;
         readonly List<ProgressReport> records;
 
-        object archiveName;
-        object archiveInfo;
-        object trailerName;
-        object firstSectionName;
-        object secondSectionName;
-        object thirdSectionName;
+        ValueWrapper archiveName;
+        ValueWrapper archiveInfo;
+        ValueWrapper trailerName;
+        ValueWrapper firstSectionName;
+        ValueWrapper secondSectionName;
+        ValueWrapper thirdSectionName;
 
         int firstSectionCount;
         int secondSectionCount;
         int thirdSectionCount;
 
-        object trailerLabel;
+        string trailerLabel;
 
         public DataArchive(string path)
         {
@@ -161,7 +161,7 @@ namespace Serialization
             this.thirdSectionName = ValueWrapper.Read(reader);
             // The third section carries a count and entries only when its name reports a value
             // above zero; otherwise the stream ends after the name.
-            bool hasContent = ((ValueWrapper)this.thirdSectionName).GetLength() > 0;
+            bool hasContent = this.thirdSectionName.GetLength() > 0;
             if (!hasContent)
             {
                 return;

@@ -7,7 +7,7 @@ namespace App.MediaEncoding
 {
     internal class SinkWriterEncoder : IDisposable
     {
-        private readonly object outputMediaType;
+        private readonly MediaTypeInfo outputMediaType;
 
         private bool disposed;
 
@@ -27,7 +27,7 @@ namespace App.MediaEncoding
             try
             {
                 int streamIndex;
-                iMFSinkWriter.AddStream(((MediaTypeInfo)this.outputMediaType).MediaFoundationObject, out streamIndex);
+                iMFSinkWriter.AddStream(this.outputMediaType.MediaFoundationObject, out streamIndex);
                 iMFSinkWriter.SetInputMediaType(streamIndex, MediaFoundationApi.CreateMediaTypeFromWaveFormat(cbToProvideSamples.WaveFormat), null);
                 iMFSinkWriter.BeginWriting();
                 this.PerformEncode(iMFSinkWriter, streamIndex, cbToProvideSamples);

@@ -92,9 +92,9 @@ namespace DesktopCapture.Engine
 
         public event CbGeneric<Exception> CaptureFailed;
 
-        public CaptureLoop(object capturer, int frameRate, Size? zoomSize)
+        public CaptureLoop(ScreenRegionCapturer capturer, int frameRate, Size? zoomSize)
         {
-            this.capturer = (ScreenRegionCapturer)capturer;
+            this.capturer = capturer;
             interval = 1000 / frameRate;
             this.zoomSize = zoomSize;
         }

@@ -11,7 +11,7 @@ namespace Serialization.Elements
     {
         private NAudio.Midi.MetaEventType kind;
         internal int Size;
-        private object data;
+        private byte[] data;
 
         public NAudio.Midi.MetaEventType Kind
         {
@@ -85,7 +85,7 @@ namespace Serialization.Elements
                 element.data = br.ReadBytes(num);
                 // ReadBytes returns fewer bytes at end of stream, so a short read is treated as
                 // malformed rather than accepted.
-                if (((Array)element.data).Length != num)
+                if (element.data.Length != num)
                 {
                     throw new FormatException((string)Archive.Lookup.CryptoHelper.DecryptString(2750));
                 }
@@ -112,7 +112,7 @@ namespace Serialization.Elements
             }
 
             stringBuilder = new StringBuilder();
-            array = (byte[])this.data;
+            array = this.data;
             for (int num = 0; num < array.Length; num++)
             {
                 stringBuilder.AppendFormat("<0x{0:X}>", array[num]);
@@ -133,7 +133,7 @@ namespace Serialization.Elements
             // bytes here.
             if (this.data != null)
             {
-                bw.Write((byte[])this.data, 0, ((Array)this.data).Length);
+                bw.Write(this.data, 0, this.data.Length);
             }
         }
     }

@@ -12,20 +12,20 @@ namespace Midi.Events.Text {
     /// </summary>
     internal class TextEvent : BinaryElement {
         
-        private object text;
+        private string text;
         
         /// <summary>
         /// Sets/gets the text.
         /// </summary>
         public string Text {
             get {
-                return ((string)(this.text));
+                return this.text;
             }
             set {
                 this.text = value;
                 // Size counts characters, not encoded bytes, so it only matches the written data
                 // when the encoding yields one byte per character.
-                this.Size = ((string)(this.text)).Length;
+                this.Size = this.text.Length;
             }
         }
         
@@ -57,7 +57,7 @@ namespace Midi.Events.Text {
             System.Text.Encoding encoding = NAudio.Utils.ByteEncoding.Instance;
             // A null text throws here; Text's setter already throws on null because it reads
             // Length.
-            byte[] data = encoding.GetBytes((string)this.text);
+            byte[] data = encoding.GetBytes(this.text);
             trackBW.Write(data);
         }
     }
