@@ -1,6 +1,6 @@
 namespace RecordArchive
 {
-    internal class JournalWriter : ArchiveWriterBase
+    internal class JournalWriter : NAudio.Wave.WaveFileWriter
     {
         public JournalWriter(string path, NAudio.Wave.WaveFormat format) : base(path, format)
         {

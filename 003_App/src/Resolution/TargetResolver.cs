@@ -3,7 +3,7 @@ using Archive;
 
 namespace Resolution
 {
-  internal class TargetResolver : ContentSource
+  internal class TargetResolver : NAudio.Wave.WaveFileReader
   {
     private object target;
 

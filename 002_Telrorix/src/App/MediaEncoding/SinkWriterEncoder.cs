@@ -7,11 +7,11 @@ namespace App.MediaEncoding
 {
     internal class SinkWriterEncoder : IDisposable
     {
-        private readonly MediaTypeInfo outputMediaType;
+        private readonly MediaType outputMediaType;
 
         private bool disposed;
 
-        public SinkWriterEncoder(MediaTypeInfo outputMediaType)
+        public SinkWriterEncoder(MediaType outputMediaType)
         {
             // Media Foundation must be started before any sink writer is created in Encode.
             MediaFoundationApi.Startup();

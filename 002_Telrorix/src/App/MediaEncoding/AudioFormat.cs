@@ -1,18 +1,4 @@
-using NAudio.MediaFoundation;
 using NAudio.Wave;
-
-namespace App.MediaEncoding
-{
-    /// <summary>
-    /// The output media type of SinkWriterEncoder: NAudio's Media Foundation media type.
-    /// </summary>
-    internal class MediaTypeInfo : MediaType
-    {
-        public MediaTypeInfo(IMFMediaType mediaType) : base(mediaType)
-        {
-        }
-    }
-}
 
 namespace App.MediaEncoding
 {
