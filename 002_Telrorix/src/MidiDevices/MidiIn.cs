@@ -4,6 +4,8 @@ using System.Media;
 using System.Runtime.InteropServices;
 using System.Text;
 using MidiInterop;
+using NAudio;
+using NAudio.Midi;
 using MidiNative;
 using MidiEvents;
 
@@ -102,7 +104,7 @@ namespace MidiDevices
 
         /// <summary>
         /// Reads capabilities by device number without opening the device. The size argument lets
-        /// winmm know which structure layout the caller expects. The returned MidiResult is not
+        /// winmm know which structure layout the caller expects. The returned MmResult is not
         /// examined, so a failed call leaves caps at its default values.
         /// </summary>
         internal static DeviceCapabilities CreateDeviceCaps(int deviceNumber)
@@ -126,9 +128,9 @@ namespace MidiDevices
         /// <summary>
         /// A result other than NoError throws, naming the call given as state.
         /// </summary>
-        internal static void CheckResult(MidiResult result, object state)
+        internal static void CheckResult(MmResult result, object state)
         {
-            if (result != MidiResult.NoError)
+            if (result != MmResult.NoError)
             {
                 throw new NAudio.MmException((NAudio.MmResult)result, (string)state);
             }
@@ -199,9 +201,9 @@ namespace MidiNative
         /// Bit flags of optional features the driver supports.
         /// </summary>
         private int support;
-        public MidiDeviceInfo GetDeviceInfo()
+        public Manufacturers GetDeviceInfo()
         {
-            return (MidiDeviceInfo)this.manufacturerId;
+            return (Manufacturers)this.manufacturerId;
         }
 
         public int GetFlags()
@@ -275,146 +277,146 @@ namespace MidiInterop
         }
 
         [DllImport("winmm.dll", EntryPoint = "midiConnect")]
-        internal static extern MidiResult MidiConnect(IntPtr source, IntPtr target, IntPtr reserved);
+        internal static extern MmResult MidiConnect(IntPtr source, IntPtr target, IntPtr reserved);
 
         [DllImport("winmm.dll", EntryPoint = "midiDisconnect")]
-        internal static extern MidiResult MidiDisconnect(IntPtr source, IntPtr target, IntPtr reserved);
+        internal static extern MmResult MidiDisconnect(IntPtr source, IntPtr target, IntPtr reserved);
 
         [DllImport("winmm.dll", EntryPoint = "midiInAddBuffer")]
-        internal static extern MidiResult MidiInAddBuffer(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiInAddBuffer(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiInClose")]
-        internal static extern MidiResult MidiInClose(IntPtr handle);
+        internal static extern MmResult MidiInClose(IntPtr handle);
 
         [DllImport("winmm.dll", EntryPoint = "midiInGetDevCaps", CharSet = CharSet.Auto)]
-        internal static extern MidiResult MidiInGetDevCaps(IntPtr deviceId, out DeviceCapabilities caps, int size);
+        internal static extern MmResult MidiInGetDevCaps(IntPtr deviceId, out DeviceCapabilities caps, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiInGetErrorText")]
-        internal static extern MidiResult MidiInGetErrorText(int error, StringBuilder text, int size);
+        internal static extern MmResult MidiInGetErrorText(int error, StringBuilder text, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiInGetID")]
-        internal static extern MidiResult MidiInGetId(IntPtr handle, out int deviceId);
+        internal static extern MmResult MidiInGetId(IntPtr handle, out int deviceId);
 
         [DllImport("winmm.dll", EntryPoint = "midiInGetNumDevs")]
         internal static extern int MidiInGetNumDevs();
 
         [DllImport("winmm.dll", EntryPoint = "midiInMessage")]
-        internal static extern MidiResult MidiInMessage(IntPtr handle, int message, IntPtr param1, IntPtr param2);
+        internal static extern MmResult MidiInMessage(IntPtr handle, int message, IntPtr param1, IntPtr param2);
 
         /// <summary>
         /// Overload for a function callback. The delegate passed here must be kept alive for the
         /// whole time the device is open.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiInOpen")]
-        internal static extern MidiResult MidiInOpen(out IntPtr handle, IntPtr deviceId, MidiNativeMethods.MidiInProc callback, IntPtr instance, int flags);
+        internal static extern MmResult MidiInOpen(out IntPtr handle, IntPtr deviceId, MidiNativeMethods.MidiInProc callback, IntPtr instance, int flags);
 
         /// <summary>
         /// Overload for a raw callback value, such as a window handle, or IntPtr.Zero when no
         /// callback is wanted. The flags argument must state which kind of callback is passed.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiInOpen")]
-        internal static extern MidiResult MidiInOpen(out IntPtr handle, IntPtr deviceId, IntPtr callback, IntPtr instance, int flags);
+        internal static extern MmResult MidiInOpen(out IntPtr handle, IntPtr deviceId, IntPtr callback, IntPtr instance, int flags);
 
         [DllImport("winmm.dll", EntryPoint = "midiInPrepareHeader")]
-        internal static extern MidiResult MidiInPrepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiInPrepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         /// <summary>
         /// Reset stops input and returns every pending buffer to the application marked done. This
         /// must happen before those headers are unprepared and before the device is closed.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiInReset")]
-        internal static extern MidiResult MidiInReset(IntPtr handle);
+        internal static extern MmResult MidiInReset(IntPtr handle);
 
         /// <summary>
         /// Input and callbacks begin only after Start. Opening the device alone delivers no data.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiInStart")]
-        internal static extern MidiResult MidiInStart(IntPtr handle);
+        internal static extern MmResult MidiInStart(IntPtr handle);
 
         /// <summary>
         /// Stop halts input, but added buffers stay queued with the device. Only Reset returns
         /// them.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiInStop")]
-        internal static extern MidiResult MidiInStop(IntPtr handle);
+        internal static extern MmResult MidiInStop(IntPtr handle);
 
         [DllImport("winmm.dll", EntryPoint = "midiInUnprepareHeader")]
-        internal static extern MidiResult MidiInUnprepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiInUnprepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutCacheDrumPatches")]
-        internal static extern MidiResult MidiOutCacheDrumPatches(IntPtr handle, int patch, IntPtr keys, int flags);
+        internal static extern MmResult MidiOutCacheDrumPatches(IntPtr handle, int patch, IntPtr keys, int flags);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutCachePatches")]
-        internal static extern MidiResult MidiOutCachePatches(IntPtr handle, int bank, IntPtr patches, int flags);
+        internal static extern MmResult MidiOutCachePatches(IntPtr handle, int bank, IntPtr patches, int flags);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutClose")]
-        internal static extern MidiResult MidiOutClose(IntPtr handle);
+        internal static extern MmResult MidiOutClose(IntPtr handle);
 
         /// <summary>
-        /// Uses MidiOutCaps rather than DeviceCapabilities, because output capabilities have their
+        /// Uses MidiOutCapabilities rather than DeviceCapabilities, because output capabilities have their
         /// own native layout.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiOutGetDevCaps", CharSet = CharSet.Auto)]
-        internal static extern MidiResult MidiOutGetDevCaps(IntPtr deviceId, out MidiOutCaps caps, int size);
+        internal static extern MmResult MidiOutGetDevCaps(IntPtr deviceId, out MidiOutCapabilities caps, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetErrorText")]
-        internal static extern MidiResult MidiOutGetErrorText(IntPtr error, StringBuilder text, int size);
+        internal static extern MmResult MidiOutGetErrorText(IntPtr error, StringBuilder text, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetID")]
-        internal static extern MidiResult MidiOutGetId(IntPtr handle, out int deviceId);
+        internal static extern MmResult MidiOutGetId(IntPtr handle, out int deviceId);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetNumDevs")]
         internal static extern int MidiOutGetNumDevs();
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetVolume")]
-        internal static extern MidiResult MidiOutGetVolume(IntPtr handle, ref int volume);
+        internal static extern MmResult MidiOutGetVolume(IntPtr handle, ref int volume);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutLongMsg")]
-        internal static extern MidiResult MidiOutLongMsg(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiOutLongMsg(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutMessage")]
-        internal static extern MidiResult MidiOutMessage(IntPtr handle, int message, IntPtr param1, IntPtr param2);
+        internal static extern MmResult MidiOutMessage(IntPtr handle, int message, IntPtr param1, IntPtr param2);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutOpen")]
-        internal static extern MidiResult MidiOutOpen(out IntPtr handle, IntPtr deviceId, MidiNativeMethods.MidiOutProc callback, IntPtr instance, int flags);
+        internal static extern MmResult MidiOutOpen(out IntPtr handle, IntPtr deviceId, MidiNativeMethods.MidiOutProc callback, IntPtr instance, int flags);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutPrepareHeader")]
-        internal static extern MidiResult MidiOutPrepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiOutPrepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutReset")]
-        internal static extern MidiResult MidiOutReset(IntPtr handle);
+        internal static extern MmResult MidiOutReset(IntPtr handle);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutSetVolume")]
-        internal static extern MidiResult MidiOutSetVolume(IntPtr handle, int volume);
+        internal static extern MmResult MidiOutSetVolume(IntPtr handle, int volume);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutShortMsg")]
-        internal static extern MidiResult MidiOutShortMsg(IntPtr handle, int message);
+        internal static extern MmResult MidiOutShortMsg(IntPtr handle, int message);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutUnprepareHeader")]
-        internal static extern MidiResult MidiOutUnprepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiOutUnprepareHeader(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamClose")]
-        internal static extern MidiResult MidiStreamClose(IntPtr handle);
+        internal static extern MmResult MidiStreamClose(IntPtr handle);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamOpen")]
-        internal static extern MidiResult MidiStreamOpen(out IntPtr handle, IntPtr deviceId, int deviceCount, IntPtr callback, IntPtr instance, int flags);
+        internal static extern MmResult MidiStreamOpen(out IntPtr handle, IntPtr deviceId, int deviceCount, IntPtr callback, IntPtr instance, int flags);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamOut")]
-        internal static extern MidiResult MidiStreamOut(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
+        internal static extern MmResult MidiStreamOut(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiBufferHeader header, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamPause")]
-        internal static extern MidiResult MidiStreamPause(IntPtr handle);
+        internal static extern MmResult MidiStreamPause(IntPtr handle);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamPosition")]
-        internal static extern MidiResult MidiStreamPosition(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiStreamPositionData position, int size);
+        internal static extern MmResult MidiStreamPosition(IntPtr handle, [MarshalAs(UnmanagedType.Struct)] ref MidiNativeMethods.MidiStreamPositionData position, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamProperty")]
-        internal static extern MidiResult MidiStreamProperty(IntPtr handle, IntPtr propertyData, int property);
+        internal static extern MmResult MidiStreamProperty(IntPtr handle, IntPtr propertyData, int property);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamRestart")]
-        internal static extern MidiResult MidiStreamRestart(IntPtr handle);
+        internal static extern MmResult MidiStreamRestart(IntPtr handle);
 
         [DllImport("winmm.dll", EntryPoint = "midiStreamStop")]
-        internal static extern MidiResult MidiStreamStop(IntPtr handle);
+        internal static extern MmResult MidiStreamStop(IntPtr handle);
     }
 }

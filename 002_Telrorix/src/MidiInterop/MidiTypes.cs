@@ -1,57 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
-
-namespace MidiInterop
-{
-    /// <summary>
-    /// The multimedia result code (MMRESULT) of the winmm MIDI calls.
-    /// </summary>
-    internal enum MidiResult
-    {
-        NoError = 0,
-        UnspecifiedError = 1,
-        BadDeviceId = 2,
-        NotEnabled = 3,
-        AlreadyAllocated = 4,
-        InvalidHandle = 5,
-        NoDriver = 6,
-        MemoryAllocationError = 7,
-        NotSupported = 8,
-        InvalidParameter = 11
-    }
-}
-
-namespace MidiInterop
-{
-    /// <summary>
-    /// MIDIOUTCAPS, the capabilities of a MIDI output device.
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-    internal struct MidiOutCaps
-    {
-        public ushort ManufacturerId;
-        public ushort ProductId;
-        public uint DriverVersion;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
-        public string ProductName;
-        public ushort Technology;
-        public ushort Voices;
-        public ushort Notes;
-        public ushort ChannelMask;
-        public uint Support;
-    }
-}
-
-namespace MidiInterop
-{
-    /// <summary>
-    /// The manufacturer id of a MIDI device's capabilities.
-    /// </summary>
-    internal enum MidiDeviceInfo : ushort
-    {
-        Microsoft = 1
-    }
-}
 
 namespace MidiInterop
 {
@@ -78,10 +25,7 @@ namespace MidiInterop
             return new MidiMessageData(rawData);
         }
     }
-}
 
-namespace MidiInterop
-{
     internal partial class MidiNativeMethods
     {
         /// <summary>
