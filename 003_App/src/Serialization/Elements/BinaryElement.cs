@@ -43,7 +43,7 @@ namespace Serialization.Elements
             b = (byte)result;
 
             // Kinds 1 through 9 all share the text record, so their order in this chain matters.
-            if (b == 0)
+            if (result == NAudio.Midi.MetaEventType.TrackSequenceNumber)
             {
                 element = new Midi.Events.SequenceNumber.SequenceNumberEvent(br, num);
             }
@@ -51,31 +51,31 @@ namespace Serialization.Elements
             {
                 element = new Midi.Events.Text.TextEvent(br, num);
             }
-            else if (b == 47)
+            else if (result == NAudio.Midi.MetaEventType.EndTrack)
             {
-                // Kind 47 must carry no body; any length other than zero is treated as malformed.
+                // The end-of-track kind must carry no body; any length other than zero is treated as malformed.
                 if (num != 0)
                 {
                     throw new FormatException((string)Archive.Lookup.CryptoHelper.DecryptString(2714));
                 }
             }
-            else if (b == 81)
+            else if (result == NAudio.Midi.MetaEventType.SetTempo)
             {
                 element = new Midi.Events.Tempo.TempoEvent(br, num);
             }
-            else if (b == 84)
+            else if (result == NAudio.Midi.MetaEventType.SmpteOffset)
             {
                 element = new RecordCodec.FiveByteRecord(br, num);
             }
-            else if (b == 88)
+            else if (result == NAudio.Midi.MetaEventType.TimeSignature)
             {
                 element = new Midi.Events.TimeSignature.TimeSignatureEvent(br, num);
             }
-            else if (b == 89)
+            else if (result == NAudio.Midi.MetaEventType.KeySignature)
             {
                 element = new Serialization.Pairs.BytePair(br, num);
             }
-            else if (b == 127)
+            else if (result == NAudio.Midi.MetaEventType.SequencerSpecific)
             {
                 element = new BlobCodec.ByteBlob(br, num);
             }
