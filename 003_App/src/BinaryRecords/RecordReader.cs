@@ -115,7 +115,7 @@ namespace BinaryRecords
                 else if (size > GetStreamLength(BS) - GetPosition(BS))
                 {
                     if (reportOverrun)
-                        DebugAssert(false, FormatText4(Archive.Lookup.CryptoHelper.DecryptString(21338), size, GetPosition(BS), GetStreamLength(BS)));
+                        DebugAssert(false, FormatText(Archive.Lookup.CryptoHelper.DecryptString(21338), size, GetPosition(BS), GetStreamLength(BS)));
                     break;
                 }
                 else
@@ -162,7 +162,7 @@ namespace BinaryRecords
             baseOffset = ReadInt64Value(read);
             // This 64-bit field is read only to advance past it.
             ReadInt64Value(read);
-            ReadBytes8(read, size - 24);
+            ReadBytes(read, size - 24);
         }
 
         private static RiffChunk NewFileItem(object stream, int tag, int size)
@@ -199,11 +199,11 @@ namespace BinaryRecords
         internal static void SetPosition(object e, long o) { ((System.IO.Stream)e).Position = o; }
         internal static object FormatText(object e, object o) { return string.Format((string)e, o); }
         internal static object ReadBlock(object e, int o) { return WaveFormat.FromFormatChunk((System.IO.BinaryReader)e, o); }
-        internal static object FormatText4(object e, object o, object s, object @as) { return string.Format((string)e, o, s, @as); }
+        internal static object FormatText(object e, object o, object s, object @as) { return string.Format((string)e, o, s, @as); }
         internal static void DebugAssert(bool e, object o) { System.Diagnostics.Debug.Assert(e, (string)o); }
         internal static object CreateEntry(object e, int o, int s) { return NewFileItem(e, o, s); }
         internal static long ReadInt64Value(object e) { return ((System.IO.BinaryReader)e).ReadInt64(); }
-        internal static object ReadBytes8(object e, int o) { return ((System.IO.BinaryReader)e).ReadBytes(o); }
+        internal static object ReadBytes(object e, int o) { return ((System.IO.BinaryReader)e).ReadBytes(o); }
         internal static void InitializeHelpers() { App.Embedded.EmbeddedAssemblyLoader.EnsureInitialized(); }
 
         #endregion

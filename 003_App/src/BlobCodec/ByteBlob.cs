@@ -79,12 +79,12 @@ namespace BlobCodec
             return ((BinaryReader)reader).ReadBytes(count);
         }
 
-        internal static bool AlwaysTrue3()
+        internal static bool AlwaysTrue()
         {
             return true;
         }
 
-        internal static bool AlwaysFalse3()
+        internal static bool AlwaysFalse()
         {
             return false;
         }

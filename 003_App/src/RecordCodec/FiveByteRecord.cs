@@ -98,11 +98,11 @@ namespace RecordCodec
             base.Serialize(ref e, o);
             // The write order first through fifth is the wire layout; reordering these calls
             // changes the format for every reader.
-            WriteByte3(o, first);
-            WriteByte3(o, second);
-            WriteByte3(o, third);
-            WriteByte3(o, fourth);
-            WriteByte3(o, fifth);
+            WriteByte(o, first);
+            WriteByte(o, second);
+            WriteByte(o, third);
+            WriteByte(o, fourth);
+            WriteByte(o, fifth);
         }
 
         internal static void RunInitializer()
@@ -120,17 +120,17 @@ namespace RecordCodec
             return string.Format((string)format, arg);
         }
 
-        internal static byte ReadByteFrom2(object reader)
+        internal static byte ReadByteFrom(object reader)
         {
             return ((BinaryReader)reader).ReadByte();
         }
 
-        internal static bool AlwaysTrue4()
+        internal static bool AlwaysTrue()
         {
             return true;
         }
 
-        internal static bool AlwaysFalse4()
+        internal static bool AlwaysFalse()
         {
             return false;
         }
@@ -140,7 +140,7 @@ namespace RecordCodec
             return string.Format((string)format, (object[])args);
         }
 
-        internal static void WriteByte3(object writer, byte value)
+        internal static void WriteByte(object writer, byte value)
         {
             ((BinaryWriter)writer).Write(value);
         }

@@ -125,7 +125,7 @@ namespace Tagging.Id3v2
 			AttachInstance (this);
 			startPosition = GetPosition (stream);
 			reader = new BinaryReader (stream);
-			header = (byte[])ReadBytes7 (reader, 10);
+			header = (byte[])ReadBytes (reader, 10);
 			if (header.Length < 10 || header[0] != 73 || header[1] != 68 || header[2] != 51)
 			{
 				// The bytes just read are given back so the caller finds the stream where it was
@@ -136,7 +136,7 @@ namespace Tagging.Id3v2
 			if ((header[5] & 64) == 64)
 			{
 				// skip the extended header size
-				ReadBytes7 (reader, 4);
+				ReadBytes (reader, 4);
 			}
 			// Each of the four size bytes carries 7 bits, so the size is rebuilt in base 128. For
 			// example, bytes 0,0,2,1 give 2*128+1 = 257 bytes of frames after the header.
@@ -149,11 +149,11 @@ namespace Tagging.Id3v2
 			// bytes, so a short stream still gives a tag rather than a read past its end.
 			if (size > remaining)
 				size = (int)Math.Max (0, remaining);
-			ReadBytes7 (reader, size);
+			ReadBytes (reader, size);
 			if ((header[5] & 16) == 16)
 			{
 				// skip the footer
-				ReadBytes7 (reader, 10);
+				ReadBytes (reader, 10);
 			}
 			endPosition = GetPosition (stream);
 			// The stream is rewound to where the tag began and the whole span is read again, so
@@ -161,7 +161,7 @@ namespace Tagging.Id3v2
 			// left just past the tag.
 			SetPosition (stream, startPosition);
 			length = (int)(endPosition - startPosition);
-			tagBytes = ReadBytes7 (reader, length);
+			tagBytes = ReadBytes (reader, length);
 		}
 
 		public byte[] Data () => (byte[])tagBytes;
@@ -220,7 +220,7 @@ namespace Tagging.Id3v2
 		}
 
 		internal static long GetPosition (object stream) => ((Stream)stream).Position;
-		internal static object ReadBytes7 (object reader, int count) => ((BinaryReader)reader).ReadBytes (count);
+		internal static object ReadBytes (object reader, int count) => ((BinaryReader)reader).ReadBytes (count);
 		internal static void SetPosition (object stream, long position) => ((Stream)stream).Position = position;
 		internal static void InitializeStatics ()
 		{

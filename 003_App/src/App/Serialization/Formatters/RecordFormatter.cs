@@ -22,7 +22,7 @@ namespace App.Serialization.Formatters
 			RecordHeader o = new RecordHeader();
 			// The name field is a fixed 20 bytes. Decoding uses s.Length, so a stream ending early
 			// yields a shorter name rather than an exception here.
-			byte[] s = (byte[])ReadBytes9(e, 20);
+			byte[] s = (byte[])ReadBytes(e, 20);
 			o.Name = (string)DecodeText(NAudio.Utils.ByteEncoding.Instance, s, 0, s.Length);
 			// The field order must match the stream layout exactly: 20 + 5×4 + 1 + 1 + 2 + 2 = 46
 			// bytes, the value Length reports. Reads past the end throw EndOfStreamException.
@@ -89,7 +89,7 @@ static RecordFormatter()
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-internal static object ReadBytes9(object e, int o)
+internal static object ReadBytes(object e, int o)
 		{
 			return ((BinaryReader)e).ReadBytes(o);
 		}
