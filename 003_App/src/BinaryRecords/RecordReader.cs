@@ -165,7 +165,7 @@ namespace BinaryRecords
             ReadBytes(read, size - 24);
         }
 
-        private static RiffChunk NewFileItem(object stream, int tag, int size)
+        private static RiffChunk NewChunk(object stream, int tag, int size)
         {
             return new RiffChunk(tag, size, GetPosition(stream));
         }
@@ -201,7 +201,7 @@ namespace BinaryRecords
         internal static object ReadBlock(object e, int o) { return WaveFormat.FromFormatChunk((System.IO.BinaryReader)e, o); }
         internal static object FormatText(object e, object o, object s, object @as) { return string.Format((string)e, o, s, @as); }
         internal static void DebugAssert(bool e, object o) { System.Diagnostics.Debug.Assert(e, (string)o); }
-        internal static object CreateEntry(object e, int o, int s) { return NewFileItem(e, o, s); }
+        internal static object CreateEntry(object e, int o, int s) { return NewChunk(e, o, s); }
         internal static long ReadInt64Value(object e) { return ((System.IO.BinaryReader)e).ReadInt64(); }
         internal static object ReadBytes(object e, int o) { return ((System.IO.BinaryReader)e).ReadBytes(o); }
         internal static void InitializeHelpers() { App.Embedded.EmbeddedAssemblyLoader.EnsureInitialized(); }
