@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using MidiInterop;
 using NAudio;
-using NAudio.Midi;
 using MidiNative;
 using MidiEvents;
 
@@ -357,7 +356,7 @@ namespace MidiInterop
         /// own native layout.
         /// </summary>
         [DllImport("winmm.dll", EntryPoint = "midiOutGetDevCaps", CharSet = CharSet.Auto)]
-        internal static extern MmResult MidiOutGetDevCaps(IntPtr deviceId, out MidiOutCapabilities caps, int size);
+        internal static extern MmResult MidiOutGetDevCaps(IntPtr deviceId, out NAudio.Midi.MidiOutCapabilities caps, int size);
 
         [DllImport("winmm.dll", EntryPoint = "midiOutGetErrorText")]
         internal static extern MmResult MidiOutGetErrorText(IntPtr error, StringBuilder text, int size);
